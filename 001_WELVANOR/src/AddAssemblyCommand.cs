@@ -1,0 +1,27 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System;
+
+namespace WELVANOR
+{
+    [Transaction(TransactionMode.Manual)]
+    public class AddAssemblyCommand : WELVANORExternalCommand
+    {
+        protected override Result ExecuteCommand(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            try
+            {
+                var PackageType = PackageMethods.PackageTypeFromString(Properties.AssemblySettings.Default.AssemblyType);
+
+                PackageMethods.AddToPackage(PackageType);
+            }
+            catch (Exception e)
+            {
+                VMREVIT.HandleError(e.ToString());
+            }
+
+            return Result.Succeeded;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System;
+using static SelectionManager;
+
+namespace WELVANOR
+{
+    [Transaction(TransactionMode.Manual)]
+    public class AlignMEPBottomCommand : WELVANORExternalCommand
+    {
+        protected override Result ExecuteCommand(ExternalCommandData commandData,
+            ref string message,
+            ElementSet elements)
+        {
+            try
+            {
+                // SELECT ORIGIN ELEMENT AND POINT
+                var (TargetElement, TargetConnectorPoint) = GetMepElementAndSelectionPoint(
+                    "SELECT ORIGIN ELEMENT NEAR DESIRED CONNECTOR");
+
+                if (TargetElement == null || TargetConnectorPoint == null)
+                    return Result.Cancelled;
+
+                var StartConnector = TargetElement.GetEndConnectorAtPoint(TargetConnectorPoint);
+                if (StartConnector == null)
+                    return Result.Cancelled;
+
+
+                // SELECT DESTINATION ELEMENT AND POINT
+                var (DestinationElement, DestinationConnectorPoint) = GetMepElementAndSelectionPoint(
+                    "SELECT OR SHIFT SELECT DESTINATION ELEMENT NEAR DESIRED CONNECTOR");
+
+
+                if (DestinationElement == null || DestinationConnectorPoint == null)
+                    return Result.Cancelled;
+
+                var EndConnector = DestinationElement.GetEndConnectorAtPoint(DestinationConnectorPoint);
+                if (EndConnector == null)
+                    return Result.Cancelled;
+
+
+                // Bottom of each connector; for example bottoms at 9.5 and 11.0 move the element
+                // up 1.5.
+                double elevationDelta = EndConnector.GetBottomElevation() - StartConnector.GetBottomElevation();
+
+                // Shift is read when this line runs, after the second pick, so holding it while
+                // picking picks the other bottom mode.
+                if (System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.LeftShift) || System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.RightShift))
+                {
+                    elevationDelta = EndConnector.GetBottomElevation(true) - StartConnector.GetBottomElevation(true);
+                }
+
+                var translationVector = XYZ.BasisZ * elevationDelta;
+
+                using (VMTransaction transaction = new VMTransaction("ALIGN MEP BOTTOM"))
+                {
+                    // Only the vertical offset is applied; X and Y stay as they are.
+                    ElementTransformUtils.MoveElement(VMREVIT.Document, TargetElement.Element.Id, translationVector);
+
+                    transaction.Commit();
+                }
+            }
+            catch (Exception ex)
+            {
+                VMREVIT.HandleError(ex.ToString());
+            }
+            return Result.Succeeded;
+        }
+    }
+}

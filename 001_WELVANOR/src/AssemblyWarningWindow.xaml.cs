@@ -1,0 +1,34 @@
+using MELRALOR;
+using MELRALOR.UI;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace WELVANOR
+{
+    public partial class AssemblyWarningWindow : UserControl
+    {
+        public MELRALOR.UI.Window Window;
+        public bool Create;
+
+        public AssemblyWarningWindow(PackageData PackageData)
+        {
+            InitializeComponent();
+            Window = new MELRALOR.UI.Window(VMREVIT.ProductName, Properties.AssemblySettings.Default.AssemblyType + " SPEC EXCEEDED", this, true, true);
+
+            CreateBtn.Focus();
+
+            Window.ShowDialog();
+        }
+
+        private void CreateBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Create = true;
+            Window.Close();
+        }
+
+        private void CancelBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Window.Close();
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System;
+
+namespace WELVANOR
+{
+    /// <summary>
+    /// Removes from a package of the type saved in settings and then clears the selection; errors
+    /// go to the error handler and the command still reports success.
+    /// </summary>
+    [TransactionAttribute(TransactionMode.Manual)]
+    public class RemovePackageCommand : WELVANORExternalCommand
+    {
+        protected override Result ExecuteCommand(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            try
+            {
+                PackageType PT = new PackageType(Properties.PackageSettings.Default.PackageType);
+                PackageMethods.RemoveFromPackage(PT);
+                SelectionManager.ClearSelection();
+            }
+            catch (Exception e)
+            {
+                VMREVIT.HandleError(e.ToString());
+            }
+            return Result.Succeeded;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System;
+
+namespace WELVANOR
+{
+    [Transaction(TransactionMode.Manual)]
+    public class SelectAssemblyCommand : WELVANORExternalCommand
+    {
+        protected override Result ExecuteCommand(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            try
+            {
+                var PackageType = PackageMethods.PackageTypeFromString(Properties.AssemblySettings.Default.AssemblyType);
+
+                if (PackageType == PackageType.Package)
+                {
+                    SelectionManager.GetAssemblies();
+                }
+                else
+                {
+                    SelectionManager.GetPackagedElements(PackageType);
+                }
+
+            }
+            catch (Exception e)
+            {
+                VMREVIT.HandleError(e.ToString());
+            }
+
+            return Result.Succeeded;
+        }
+    }
+}

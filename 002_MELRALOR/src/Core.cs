@@ -1,0 +1,10 @@
+namespace MELRALOR
+{
+    public static class Core
+    {
+        public static void Initialize()
+        {
+
+        }
+    }
+}
