@@ -15,7 +15,10 @@ namespace MELRALOR.UI
         /// <summary>
         ///These are the state prompts
         /// </summary>
-        public enum Mode { SELECT, REMOVE,EDIT}
+        public enum Mode { SELECT, REMOVE,EDIT,
+            Item = SELECT, Off = SELECT, INCLUDE = SELECT, Selected = SELECT, SELECTION = SELECT, Select = SELECT,
+            EXCLUDE = REMOVE, Deselected = REMOVE, DESELECTION = REMOVE, Deselect = REMOVE,
+            INTERSECT = EDIT, MODIFICATION = EDIT, Edit = EDIT }
         /// <summary>
         /// Starts as SELECT, the first enum value, matching the image and tooltip set in the XAML.
         /// </summary>
