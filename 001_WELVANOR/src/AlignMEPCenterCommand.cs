@@ -2,7 +2,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
-using static SelectionManager;
+using static WELVANOR.SelectionManager;
 
 namespace WELVANOR
 {

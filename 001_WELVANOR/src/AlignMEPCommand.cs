@@ -4,7 +4,7 @@ using Autodesk.Revit.UI;
 using MELRALOR.UI;
 using System;
 using System.Linq;
-using static SelectionManager;
+using static WELVANOR.SelectionManager;
 
 namespace WELVANOR
 {

@@ -12,7 +12,7 @@ namespace WELVANOR
         {
             try
             {
-                var PackageType = PackageMethods.PackageTypeFromString(Properties.AssemblySettings.Default.AssemblyType);
+                var PackageType = new PackageType(Properties.AssemblySettings.Default.AssemblyType);
 
                 PackageMethods.ClearPackages(PackageType);
 

@@ -1,5 +1,4 @@
 using Autodesk.Revit.UI.Events;
-using MELRALOR.Extensions;
 using MELRALOR.UI;
 using Microsoft.VisualBasic;
 using System;
@@ -8,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using WELVANOR;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 
 namespace WELVANOR;
 

@@ -7,6 +7,8 @@ using MELRALOR.UI;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows;
+using Binding = System.Windows.Data.Binding;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace WELVANOR
 {

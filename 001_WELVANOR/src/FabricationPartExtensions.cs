@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WELVANOR;
-using WELVANOR.Commands;
-using WELVANOR.Services;
 using static System.Linq.Enumerable;
 
 namespace WELVANOR

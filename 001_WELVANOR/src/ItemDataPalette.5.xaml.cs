@@ -481,7 +481,7 @@ namespace WELVANOR
 
             if (UnitFormatUtils.TryParse(VMREVIT.Document.GetUnits(),
                 ChangedDimItem.SelectedDimension.UnitFormat, Text, 
-                    ref Value) == false)
+                    out Value) == false)
             {
                 return;
             }

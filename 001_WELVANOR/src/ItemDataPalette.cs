@@ -7,9 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using VMMELRALOR;
-using VMMELRALOR.Extensions;
-using WELVANOR.EXTENSION;
 
 namespace WELVANOR
 {

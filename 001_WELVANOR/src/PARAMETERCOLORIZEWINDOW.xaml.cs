@@ -70,7 +70,7 @@ namespace WELVANOR
                     foreach (var assembly in list)
                     {
                         var assemblyelements = PackageMethods.GetElements(assembly);
-                        ViewMethods.SetGraphicsOverride(assemblyelements, OverrideLineColor, OverrideFillColor);
+                        ViewMethods.SetGraphicsOverride(assemblyelements, OverrideLineColor, OverrideFillColor, false);
                     }
                 }
                 else  if (SelectedParameter == "SUBPACKAGE")
@@ -99,7 +99,7 @@ namespace WELVANOR
 
                     foreach (KeyValuePair<string, List<Element>> entry in dictionary)
                     {
-                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor);
+                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor, false);
                     }
                 }
                 else if (SelectedParameter == "FAB STATUS")
@@ -127,7 +127,7 @@ namespace WELVANOR
 
                     foreach (KeyValuePair<int, List<Element>> entry in dictionary)
                     {
-                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor);
+                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor, false);
                     }
                 }
                 else if (SelectedParameter == "PACKAGE")
@@ -156,7 +156,7 @@ namespace WELVANOR
 
                     foreach (KeyValuePair<string, List<Element>> entry in dictionary)
                     {
-                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor);
+                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor, false);
                     }
                 }
                 else if (SelectedParameter == "SUBASSEMBLY")
@@ -185,7 +185,7 @@ namespace WELVANOR
 
                     foreach (KeyValuePair<string, List<Element>> entry in dictionary)
                     {
-                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor);
+                        ViewMethods.SetGraphicsOverride(entry.Value, OverrideLineColor, OverrideFillColor, false);
                     }
                 }
                 else if (SelectedParameter == "QC")

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI.Selection;
 using MELRALOR.UI;
-using MELRALOR.VDC;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -7,6 +7,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using MELRALOR.UI;
 using Window = MELRALOR.UI.Window;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 
 namespace WELVANOR

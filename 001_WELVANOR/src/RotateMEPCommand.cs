@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using MELRALOR.UI;
-using static SelectionManager;
+using static WELVANOR.SelectionManager;
 
 namespace WELVANOR
 {

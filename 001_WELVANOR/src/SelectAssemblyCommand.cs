@@ -12,9 +12,9 @@ namespace WELVANOR
         {
             try
             {
-                var PackageType = PackageMethods.PackageTypeFromString(Properties.AssemblySettings.Default.AssemblyType);
+                var PackageType = new PackageType(Properties.AssemblySettings.Default.AssemblyType);
 
-                if (PackageType == PackageType.Package)
+                if (PackageType.IsAssembly)
                 {
                     SelectionManager.GetAssemblies();
                 }

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using MELRALOR.UI;
-using MELRALOR.UI.Converters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -84,6 +83,9 @@ namespace WELVANOR
             ShapeBox.SelectionChanged += new SelectionChangedEventHandler(ShapeBox_SelectionChanged);
 
             InitServiceSelection();
+            // The spec box may already hold its value from the XAML binding, so its selection
+            // event need not run: show the matching panel once here.
+            ToggleVisibility();
 
             Window = new Window(
                 VMREVIT.ProductName,
@@ -198,7 +200,7 @@ namespace WELVANOR
                 {
                     _ = item.Items.Add(Service);
                 }
-                _ = ServiceBox.AddList(item);
+                ServiceBox.AddList(item);
             }
         }
 
@@ -221,7 +223,7 @@ namespace WELVANOR
                 {
                     if (obj.ID == LastSelectedServiceId)
                     {
-                        _ = item.Select(obj);
+                        item.Select(obj);
                         // Returning on the first match skips SelectFirst. The first service is
                         // selected only when the last service id is not in the list, for example
                         // after switching between all and loaded services.
@@ -285,9 +287,94 @@ namespace WELVANOR
             TagNames.Insert(0, "");
             return TagNames;
         }
+
+        /// <summary>
+        /// Shows only the panel of AccessoryGrid whose Tag names the chosen shape and spec, such
+        /// as "ROUND HANGERS".
+        /// </summary>
+        private void ToggleVisibility()
+        {
+            string Shown = $"{ShapeBox.SelectedValue} {SpecBox.SelectedValue}";
+            foreach (FrameworkElement Panel in AccessoryGrid.Children)
+            {
+                Panel.Visibility = (string)Panel.Tag == Shown ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
+
+        /// <summary>
+        /// Pairs each custom tag definition with the selected service's custom spec at the same
+        /// index, for every shape and category, and refreshes the grids showing them.
+        /// </summary>
+        private void UpdateCustomTags()
+        {
+            void Fill(List<CustomTagUIElement> Tags, List<WELVANORTagSpec> Specs, DataGrid Grid)
+            {
+                Tags.Clear();
+                for (int i = 0; i < DB.CustomTagDefinitions.Count && i < Specs.Count; i++)
+                {
+                    Tags.Add(new CustomTagUIElement(DB.CustomTagDefinitions[i], Specs[i]));
+                }
+                Grid.Items.Refresh();
+            }
+            Fill(RectDuctworkCustomTags, SelectedService.RectDuctworkCustomTagSpecs, RectDuctworkCustomTagsDataGrid);
+            Fill(RectPipeworkCustomTags, SelectedService.RectPipeworkCustomTagSpecs, RectPipeworkCustomTagsDataGrid);
+            Fill(RectElectricalCustomTags, SelectedService.RectElectricalCustomTagSpecs, RectElectricalCustomTagsDataGrid);
+            Fill(RectHangerCustomTags, SelectedService.RectHangerCustomTagSpecs, RectHangerCustomTagsDataGrid);
+            Fill(RoundDuctworkCustomTags, SelectedService.RoundDuctworkCustomTagSpecs, RoundDuctworkCustomTagsDataGrid);
+            Fill(RoundPipeworkCustomTags, SelectedService.RoundPipeworkCustomTagSpecs, RoundPipeworkCustomTagsDataGrid);
+            Fill(RoundElectricalCustomTags, SelectedService.RoundElectricalCustomTagSpecs, RoundElectricalCustomTagsDataGrid);
+            Fill(RoundHangerCustomTags, SelectedService.RoundHangerCustomTagSpecs, RoundHangerCustomTagsDataGrid);
+            Fill(OvalDuctworkCustomTags, SelectedService.OvalDuctworkCustomTagSpecs, OvalDuctworkCustomTagsDataGrid);
+            Fill(OvalPipeworkCustomTags, SelectedService.OvalPipeworkCustomTagSpecs, OvalPipeworkCustomTagsDataGrid);
+            Fill(OvalElectricalCustomTags, SelectedService.OvalElectricalCustomTagSpecs, OvalElectricalCustomTagsDataGrid);
+            Fill(OvalHangerCustomTags, SelectedService.OvalHangerCustomTagSpecs, OvalHangerCustomTagsDataGrid);
+        }
     #endregion
 
     #region EVENTS
+        /// <summary>
+        /// The service box opens its lists only while Opened has a handler; nothing more is done.
+        /// </summary>
+        private void ServiceBox_Opened(object sender, RoutedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// A service picked in the box, or selected by InitServiceSelection, becomes the service
+        /// the controls edit.
+        /// </summary>
+        private void ServiceBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            SelectedService = (VMRDBService)ServiceBox.SelectedItem;
+            Bind();
+        }
+
+        /// <summary>
+        /// Switches between all services and loaded services, then selects again.
+        /// </summary>
+        private void ServicesBoxToggle_Click(object sender, RoutedEventArgs e)
+        {
+            DB.ShowAllServices = !DB.ShowAllServices;
+            PopulateServiceBox();
+            InitServiceSelection();
+        }
+
+        /// <summary>
+        /// A click on the graphic specs swatch edits the selected service's graphic specs.
+        /// </summary>
+        private void GraphicSpecsBox_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            new GraphicsWindow(DB, SelectedService);
+        }
+
+        /// <summary>
+        /// Keeps the scrolling of the grids inside AccessoryGrid from reaching the outer viewer.
+        /// </summary>
+        private void MyScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            e.Handled = true;
+        }
+
         private void Window_Closed(object sender, EventArgs e)
         {
             // The handler is detached so that a second Closed event cannot save again.
@@ -295,7 +382,7 @@ namespace WELVANOR
             // The selection is captured before serializing so that the next opening returns to
             // this service.
             LastSelectedServiceId = SelectedService.ID;
-            _ = DB.Serialize(DB.GetFilePath());
+            DB.Serialize(DB.GetFilePath());
             // The ribbon tag buttons are reloaded only after the settings have been written.
             VMRibbon.LoadCustomTagButtons();
         }

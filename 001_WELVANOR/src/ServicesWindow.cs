@@ -27,7 +27,7 @@ namespace WELVANOR
         /// </summary>
         public static string SelectedSpec { get; set; } = "TAGS";
 
-        private static List<string> SpecList = new List<string>()
+        public static List<string> SpecList = new List<string>()
         {
             "TAGS",
             "HANGERS",

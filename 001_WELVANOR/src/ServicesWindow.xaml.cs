@@ -1,7 +1,6 @@
 #region Namespaces
 using Autodesk.Revit.UI;
 using MELRALOR.UI;
-using MELRALOR.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
 using System.Linq;
-using static SelectionManager;
+using static WELVANOR.SelectionManager;
 
 namespace WELVANOR
 {

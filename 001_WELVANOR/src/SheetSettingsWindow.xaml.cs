@@ -58,7 +58,7 @@ namespace WELVANOR
             var selectedIds = uiApp.ActiveUIDocument.Selection.GetElementIds();
 
             // Get project parameters
-            using (VMTransaction vmt = new VMTransaction("GET PARAMETERS FOR PROJECT", concludeTransaction:false))
+            using (VMTransaction vmt = new VMTransaction("GET PARAMETERS FOR PROJECT"))
             {
                 AvailableSheetParameters = EditableParameter.GetParametersForSheet();
                 AvailableViewParameters = EditableParameter.GetParametersForView();
@@ -72,7 +72,7 @@ namespace WELVANOR
             UpdateParameters();
             InitItemSources();
             Bind();
-            Window = new MELRALOR.UI.Window(VMREVIT.ProductName, title: "CREATE SHEETS", content: this, loadDefaultStyles: true, isUtilityWindow: true);
+            Window = new MELRALOR.UI.Window(VMREVIT.ProductName, "CREATE SHEETS", this, true, true);
             // ShowDialog blocks, so the constructor does not return until the dialog is closed.
             // Everything the dialog reads must be loaded, bound and filled in before this call.
             Window.ShowDialog();

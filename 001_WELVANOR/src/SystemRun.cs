@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 
-using MELRALOR.Visual;
 
 using System;
 using System.Collections.Generic;

@@ -362,7 +362,7 @@ namespace WELVANOR
             }
             return false;
         }
-        public static bool IsRotateWithComponent(Autodesk.Revit.DB.Family F)
+        public static bool IsRotateWithComponent(this Autodesk.Revit.DB.Family F)
         {
             foreach(var P in F.Parameters.Cast<Parameter>())
             {

@@ -120,7 +120,7 @@ namespace WELVANOR
             }
             else
             {
-                ParameterBindings bindingMap = VMREVIT.Document.ParameterBindings;
+                BindingMap bindingMap = VMREVIT.Document.ParameterBindings;
                 DefinitionBindingMapIterator iterator = bindingMap.ForwardIterator();
                 while (iterator.MoveNext())
                 {

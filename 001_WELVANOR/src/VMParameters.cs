@@ -3471,7 +3471,7 @@ namespace WELVANOR
                 #region UPDATE PARAMETERS
                 if (UpdateParameters)
                 {
-                    if (T != null) { T.StartProgressWindow(ProgressWindwoMin: ProgressWindwoMin, TaskName: "UPDATING PARAMETERS", ForEachCount: MepElements.Count); }
+                    if (T != null) { T.StartProgressWindow(Minimum: ProgressWindwoMin, Text: "UPDATING PARAMETERS", Maximum: MepElements.Count); }
 
                     foreach (MepElement M in MepElements)
                     {
@@ -3494,7 +3494,7 @@ namespace WELVANOR
                 #region UPDATE POINTS
                 if (UpdatePoints)
                 {
-                    if (T != null) { T.StartProgressWindow(TaskName: "UPDATING POINTS", ForEachCount: MepElements.Count, ProgressWindwoMin: ProgressWindwoMin); }
+                    if (T != null) { T.StartProgressWindow(Text: "UPDATING POINTS", Maximum: MepElements.Count, Minimum: ProgressWindwoMin); }
 
                     foreach (MepElement M in MepElements)
                     {

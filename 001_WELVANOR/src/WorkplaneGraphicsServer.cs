@@ -577,12 +577,12 @@
     /// <summary>
     /// A structure to hold the mesh and associated information used to draw the geometry.
     /// </summary>
-    class WorkPlaneGraphicsMeshInfo
+    class MeshInfo
     {
         public Mesh Mesh;
         public XYZ Normal;
         public ColorWithTransparency ColorWithTransparency;
-        public WorkPlaneGraphicsMeshInfo(Mesh mesh, XYZ normal, ColorWithTransparency color)
+        public MeshInfo(Mesh mesh, XYZ normal, ColorWithTransparency color)
         {
             Mesh = mesh;
             Normal = normal;

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using MELRALOR.UI;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace WELVANOR
 {

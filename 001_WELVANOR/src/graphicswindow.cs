@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using MELRALOR.UI;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace WELVANOR
 {

@@ -1,0 +1,44 @@
+// Stand-in for the Revit 2026 host API (RevitAPI.dll): ElementTransformUtils and copy/paste options.
+namespace Autodesk.Revit.DB
+{
+    public static class ElementTransformUtils
+    {
+        public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) => document.GetElement(elementToMove)?.Location?.Move(translation);
+        public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle) => document.GetElement(elementToRotate)?.Location?.Rotate(axis, angle);
+        public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation) => CopyElements(document, new List<ElementId> { elementToCopy }, translation);
+        public static ICollection<ElementId> CopyElements(Document document, ICollection<ElementId> elementsToCopy, XYZ translation)
+            => Copy(document, elementsToCopy, document, translation);
+        public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
+            => Copy(sourceDocument, elementsToCopy, destinationDocument, transform?.Origin ?? XYZ.Zero);
+        private static ICollection<ElementId> Copy(Document source, ICollection<ElementId> ids, Document destination, XYZ translation)
+        {
+            var result = new List<ElementId>();
+            foreach (var id in ids)
+            {
+                var original = source.GetElement(id);
+                if (original == null) continue;
+                var copy = destination.AddElement(original.Copy());
+                if (!translation.IsZeroLength()) copy.Location?.Move(translation);
+                result.Add(copy.Id);
+            }
+            return result;
+        }
+    }
+
+    public enum DuplicateTypeAction { Abort, UseDestinationTypes }
+
+    public class DuplicateTypeNamesHandlerArgs
+    {
+    }
+
+    public interface IDuplicateTypeNamesHandler
+    {
+        DuplicateTypeAction OnDuplicateTypeNamesFound(DuplicateTypeNamesHandlerArgs args);
+    }
+
+    public class CopyPasteOptions
+    {
+        private IDuplicateTypeNamesHandler handler;
+        public void SetDuplicateTypeNamesHandler(IDuplicateTypeNamesHandler handler) { this.handler = handler; }
+    }
+}

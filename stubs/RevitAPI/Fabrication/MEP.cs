@@ -1,0 +1,18 @@
+// Stand-in for the Revit 2026 host API (RevitAPI.dll): MEP part types, MEP curves and the MEP model of family instances.
+namespace Autodesk.Revit.DB
+{
+    public enum PartType { Undefined = 0, TapPerpendicular = 12, TapAdjustable = 13 }
+
+    public class MEPCurve : Element
+    {
+        public MEPCurve() { ConnectorManager = new ConnectorManager(this); }
+        public ConnectorManager ConnectorManager { get; }
+        public Level ReferenceLevel { get; set; }
+    }
+
+    public class MEPModel
+    {
+        public MEPModel(Element owner) { ConnectorManager = new ConnectorManager(owner); }
+        public ConnectorManager ConnectorManager { get; set; }
+    }
+}
