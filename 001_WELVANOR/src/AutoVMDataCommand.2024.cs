@@ -4,7 +4,7 @@ using System;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using WELVANOR.Properties;
+using Settings = WELVANOR.Properties.Settings;
 
 #endregion
 

@@ -23,7 +23,7 @@ namespace WELVANOR
     {
         protected override Result ExecuteCommand(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            UIApplication UIApp = new UIApplication(Document.Application);
+            UIApplication UIApp = new UIApplication(VMREVIT.Document.Application);
             UIApp.ActiveUIDocument.RefreshActiveView();
             // No selection means the user backed out, so the command reports Cancelled rather than
             // Succeeded.

@@ -209,11 +209,11 @@ namespace WELVANOR
          ItemBox.ClearItems();
          // One entry per ItemCustomId. Parts sharing an id form one entry, which holds all of
          // those parts.
-         List<IGrouping<string, FabricationPart>> ItemGroups = VMREVIT.ItemPropertiesPalette.SelectionMonitor.SelectedParts.GroupBy(x => x.ItemCustomId).ToList();
+         List<IGrouping<int, FabricationPart>> ItemGroups = VMREVIT.ItemPropertiesPalette.SelectionMonitor.SelectedParts.GroupBy(x => x.ItemCustomId).ToList();
          // The most common item comes first. Items with equal counts keep their grouping order.
          ItemGroups = ItemGroups.OrderByDescending(x => x.Count()).ToList();
 
-         foreach (IGrouping<string, FabricationPart> i in ItemGroups)
+         foreach (IGrouping<int, FabricationPart> i in ItemGroups)
          {
             ItemBoxItem ItemBoxItem = new ItemBoxItem(i.ToList());
             ItemBox.Items.Add(ItemBoxItem);

@@ -24,7 +24,7 @@ namespace WELVANOR
                     return Result.Cancelled;
                 }
 
-                List<FabricationService> services = database.GetLoadedServices();
+                List<VMRDBService> services = database.GetLoadedServices();
                 // The spec window needs at least one loaded service to choose from.
                 if (services.Count < 1)
                 {

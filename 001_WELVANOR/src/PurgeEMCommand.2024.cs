@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using MELRALOR.UI;
 

@@ -23,15 +23,15 @@ namespace WELVANOR
         public static bool CanDoTagCommand()
         {
 
-            if (!(Document.ActiveView is ViewPlan) && !(Document.ActiveView is ViewSection) && !(Document.ActiveView is View3D))
+            if (!(VMREVIT.Document.ActiveView is ViewPlan) && !(VMREVIT.Document.ActiveView is ViewSection) && !(VMREVIT.Document.ActiveView is View3D))
             {
                 MessageBox MB = new MessageBox(ProductName, ProductName, "INVALID VIEW", true);
                 return false;
             }
             // In 3D, tags need a locked view, and a perspective projection is refused as well.
-            if(Document.ActiveView is View3D)
+            if(VMREVIT.Document.ActiveView is View3D)
             {
-                View3D View = Document.ActiveView as View3D;
+                View3D View = VMREVIT.Document.ActiveView as View3D;
                 if(!View.IsLocked)
                 {
                     MessageBox MB = new MessageBox(ProductName, ProductName, "3D VIEWS MUST BE LOCKED", true);
@@ -236,8 +236,8 @@ namespace WELVANOR
             // The prompt below lets the user place the tag symbol by hand. Escape throws, and that
             // exception is swallowed.
             ElementId TagTypeID = ContentManager.GetFabTagIdForPart(Part, Spec, true);
-            FamilySymbol FS = Document.GetElement(TagTypeID) as FamilySymbol;
-            UIDocument UIDoc = new UIDocument(Document);
+            FamilySymbol FS = VMREVIT.Document.GetElement(TagTypeID) as FamilySymbol;
+            UIDocument UIDoc = new UIDocument(VMREVIT.Document);
             PromptForFamilyInstancePlacementOptions Option = new PromptForFamilyInstancePlacementOptions();
             try
             {
@@ -252,7 +252,7 @@ namespace WELVANOR
         {
             // Only tags in the active view are matched, by the host of their first tagged
             // reference.
-            List<IndependentTag> Tags = new FilteredElementCollector(Document, Document.ActiveView.Id).OfClass(typeof(IndependentTag)).Cast<IndependentTag>()
+            List<IndependentTag> Tags = new FilteredElementCollector(VMREVIT.Document, VMREVIT.Document.ActiveView.Id).OfClass(typeof(IndependentTag)).Cast<IndependentTag>()
                 .Where(x => x.GetTaggedElementIds().FirstOrDefault().HostElementId == Part.Id).ToList();
             return Tags;
         }
@@ -283,10 +283,10 @@ namespace WELVANOR
             }
             // The tag is created at the part's centre and then moved and rotated by the
             // positioner.
-            IndependentTag Tag = IndependentTag.Create(Document, TagTypeID, Document.ActiveView.Id, new Reference(Part), false, TagOrientation.Horizontal, Part.CenterPoint());
+            IndependentTag Tag = IndependentTag.Create(VMREVIT.Document, TagTypeID, VMREVIT.Document.ActiveView.Id, new Reference(Part), false, TagOrientation.Horizontal, Part.CenterPoint());
             if (Tag != null)
             {
-                FabTagPositioner Positioner = new FabTagPositioner(Part, Tag, TagSpec, Document.ActiveView);
+                FabTagPositioner Positioner = new FabTagPositioner(Part, Tag, TagSpec, VMREVIT.Document.ActiveView);
                 Positioner.SetTagPositionAndAngle();
             }
             return Tag;

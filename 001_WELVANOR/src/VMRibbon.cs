@@ -6,6 +6,7 @@ using System.Windows.Media.Imaging;
 
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
+using RibbonPanel = Autodesk.Revit.UI.RibbonPanel;
 
 namespace WELVANOR
 {

@@ -3,12 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public class DefinitionFile
     {
-        public DefinitionFile(string filename = "") { Filename = filename; }
-        public string Filename { get; }
+        public DefinitionFile(string filename) { }
         public DefinitionGroups Groups { get; } = new DefinitionGroups();
     }
 
-    public class DefinitionGroups : IEnumerable<DefinitionGroup>
+    public class DefinitionGroups
     {
         private readonly List<DefinitionGroup> items = new List<DefinitionGroup>();
         public DefinitionGroup Create(string name)
@@ -16,8 +15,6 @@ namespace Autodesk.Revit.DB
             if (items.Any(g => g.Name == name)) throw new Autodesk.Revit.Exceptions.ArgumentException("A group with this name already exists.");
             var g = new DefinitionGroup(name); items.Add(g); return g;
         }
-        public IEnumerator<DefinitionGroup> GetEnumerator() => items.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class DefinitionGroup
@@ -27,16 +24,10 @@ namespace Autodesk.Revit.DB
         public Definitions Definitions { get; } = new Definitions();
     }
 
-    public class Definitions : IEnumerable<Definition>
+    public class Definitions
     {
-        private readonly List<Definition> items = new List<Definition>();
-        public Definition Create(ExternalDefinitionCreationOptions options)
-        {
-            var d = new ExternalDefinition(options.Name, options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID) { DataType = options.Type };
-            items.Add(d); return d;
-        }
-        public IEnumerator<Definition> GetEnumerator() => items.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        public Definition Create(ExternalDefinitionCreationOptions options) =>
+            new ExternalDefinition(options.Name, options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID) { DataType = options.Type };
     }
 
     public class ExternalDefinitionCreationOptions
@@ -68,7 +59,6 @@ namespace Autodesk.Revit.DB
         private readonly Document document;
         private readonly List<KeyValuePair<Definition, Binding>> items = new List<KeyValuePair<Definition, Binding>>();
         internal BindingMap(Document document) { this.document = document; }
-        public int Size => items.Count;
         public bool Insert(Definition key, Binding item, ForgeTypeId groupId)
         {
             if (key is ExternalDefinition ext)
@@ -106,7 +96,6 @@ namespace Autodesk.Revit.DB
         private int index = -1;
         internal DefinitionBindingMapIterator(List<KeyValuePair<Definition, Binding>> items) { this.items = items; }
         public bool MoveNext() => ++index < items.Count;
-        public void Reset() { index = -1; }
         public Definition Key => items[index].Key;
         public object Current => items[index].Value;
     }
@@ -121,13 +110,13 @@ namespace Autodesk.Revit.DB
     public class SharedParameterElement : ParameterElement
     {
         public SharedParameterElement(ExternalDefinition definition)
-            : base(new InternalDefinition(definition.Name) { DataType = definition.DataType, GroupTypeId = definition.GroupTypeId }) { GuidValue = definition.GUID; }
+            : base(new InternalDefinition(definition.Name) { DataType = definition.DataType }) { GuidValue = definition.GUID; }
         public Guid GuidValue { get; }
         internal StorageType StorageType
         {
             get
             {
-                var t = GetDefinition().GetDataType();
+                var t = GetDefinition().DataType;
                 return t == SpecTypeId.String.Text ? StorageType.String : t == SpecTypeId.Int.Integer ? StorageType.Integer
                     : t == SpecTypeId.Reference.Material ? StorageType.ElementId : StorageType.Double;
             }

@@ -7,36 +7,28 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
         public string Name { get; set; }
         public Category Parent { get; set; }
-        public BuiltInCategory BuiltInCategory => Enum.IsDefined(typeof(BuiltInCategory), (int)Id.Value) ? (BuiltInCategory)(int)Id.Value : BuiltInCategory.INVALID;
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.Settings.Categories.get_Item(categoryId);
         public static Category GetCategory(Document document, ElementId categoryId) => document.Settings.Categories.Find(categoryId);
         public override bool Equals(object obj) => obj is Category c && c.Id == Id;
         public override int GetHashCode() => Id.GetHashCode();
     }
 
-    public class Categories : IEnumerable<Category>
+    public class Categories
     {
         private readonly Dictionary<ElementId, Category> items = new Dictionary<ElementId, Category>();
-        internal Categories(Document document)
+        internal Categories()
         {
             foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
                 if (bic != BuiltInCategory.INVALID) items[new ElementId(bic)] = new Category(new ElementId(bic), bic.ToString().Substring(4));
         }
-        public int Size => items.Count;
         public Category get_Item(BuiltInCategory categoryId) => Find(new ElementId(categoryId));
-        public Category get_Item(string name) => items.Values.FirstOrDefault(c => c.Name == name);
         internal Category Find(ElementId id) => id != null && items.TryGetValue(id, out var c) ? c : null;
-        public IEnumerator<Category> GetEnumerator() => items.Values.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class CategorySet : IEnumerable<Category>
     {
         private readonly List<Category> items = new List<Category>();
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public bool Insert(Category item) { if (item == null || items.Contains(item)) return false; items.Add(item); return true; }
-        public bool Erase(Category item) => items.Remove(item);
         public bool Contains(Category item) => items.Contains(item);
         public IEnumerator<Category> GetEnumerator() => items.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

@@ -6,32 +6,30 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementId, Element> elements = new Dictionary<ElementId, Element>();
         private long nextId = 1;
         internal int OpenTransactions;
-        public Document() { Settings = new Settings(this); ParameterBindings = new BindingMap(this); }
-        public string Title { get; set; } = "";
+        public Document() { Settings = new Settings(); ParameterBindings = new BindingMap(this); }
         public string PathName { get; set; } = "";
         public bool IsWorkshared { get; set; }
         public bool IsFamilyDocument { get; set; }
-        public bool IsValidObject => true;
+        private bool closed;
+        public bool IsValidObject => !closed;
         public bool IsModifiable => OpenTransactions > 0;
         public Settings Settings { get; }
         public View ActiveView { get; set; }
         public Autodesk.Revit.ApplicationServices.Application Application { get; set; }
         public BindingMap ParameterBindings { get; }
         public FamilyManager FamilyManager { get; set; }
-        public Units Units { get; set; } = new Units();
-        public WorksetTable WorksetTable { get; } = new WorksetTable();
+        private readonly Units units = new Units();
+        private readonly WorksetTable worksetTable = new WorksetTable();
         public IEnumerable<Element> Elements => elements.Values;
         public T AddElement<T>(T element) where T : Element
         {
             element.Id = new ElementId(nextId++);
             element.Document = this;
-            element.UniqueId = Guid.NewGuid().ToString() + "-" + element.Id.Value.ToString("x8");
             elements[element.Id] = element;
             ParameterBindings.Attach(element);
             return element;
         }
         public Element GetElement(ElementId id) => id != null && elements.TryGetValue(id, out var e) ? e : null;
-        public Element GetElement(string uniqueId) => elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             if (elementId == null || !elements.Remove(elementId, out var e)) return new List<ElementId>();
@@ -40,11 +38,11 @@ namespace Autodesk.Revit.DB
         }
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds) => elementIds.ToList().SelectMany(Delete).ToList();
         public void Regenerate() { }
-        public bool Close(bool saveModified) => true;
+        public bool Close(bool saveModified) { closed = true; return true; }
         public ProjectLocation ActiveProjectLocation { get; set; } = new ProjectLocation();
         internal BasePoint ProjectBasePoint { get; } = new BasePoint();
-        public Units GetUnits() => Units;
-        public WorksetTable GetWorksetTable() => WorksetTable;
+        public Units GetUnits() => units;
+        public WorksetTable GetWorksetTable() => worksetTable;
     }
 
     public class ProjectLocation : Element
@@ -65,7 +63,7 @@ namespace Autodesk.Revit.DB
 
     public class Settings
     {
-        internal Settings(Document document) { Categories = new Categories(document); }
+        internal Settings() { Categories = new Categories(); }
         public Categories Categories { get; }
     }
 }

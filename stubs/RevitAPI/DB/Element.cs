@@ -7,7 +7,6 @@ namespace Autodesk.Revit.DB
         public Element() { }
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
         public Document Document { get; internal set; }
-        public string UniqueId { get; internal set; } = "";
         public virtual string Name { get; set; } = "";
         public Category Category { get; set; }
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
@@ -25,9 +24,7 @@ namespace Autodesk.Revit.DB
         public Parameter AddParameter(Parameter parameter) { parameter.Element = this; parameters.Add(parameter); return parameter; }
         public Parameter get_Parameter(BuiltInParameter parameterId) => parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
         public Parameter get_Parameter(Guid guid) => parameters.FirstOrDefault(p => p.IsShared && p.GUID == guid);
-        public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition);
         public Parameter LookupParameter(string name) => parameters.FirstOrDefault(p => p.Definition?.Name == name);
-        public IList<Parameter> GetParameters(string name) => parameters.Where(p => p.Definition?.Name == name).ToList();
         public IList<Parameter> GetOrderedParameters() => parameters.ToList();
         public ElementId GetTypeId() => TypeId;
         public ElementId ChangeTypeId(ElementId typeId) { TypeId = typeId; return typeId; }
@@ -76,15 +73,8 @@ namespace Autodesk.Revit.DB
     {
         public string FamilyName { get; set; } = "";
     }
-}
 
-namespace Autodesk.Revit.DB
-{
-    public class ElementSet : IEnumerable<Element>
+    public class ElementSet
     {
-        private readonly List<Element> items = new List<Element>();
-        public bool Insert(Element element) { if (items.Contains(element)) return false; items.Add(element); return true; }
-        public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

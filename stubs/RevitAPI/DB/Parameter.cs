@@ -28,7 +28,6 @@ namespace Autodesk.Revit.DB
         public double AsDouble() => value is double d ? d : 0.0;
         public int AsInteger() => value is int i ? i : 0;
         public string AsString() => value as string;
-        public ElementId AsElementId() => value as ElementId ?? ElementId.InvalidElementId;
         internal Parameter Copy() => (Parameter)MemberwiseClone();
         public string AsValueString() => ValueString ?? (StorageType == StorageType.String ? AsString() : value?.ToString());
     }
@@ -36,8 +35,6 @@ namespace Autodesk.Revit.DB
     public class ParameterSet : IEnumerable<Parameter>
     {
         private readonly List<Parameter> items = new List<Parameter>();
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public bool Insert(Parameter item) { if (items.Contains(item)) return false; items.Add(item); return true; }
         public IEnumerator<Parameter> GetEnumerator() => items.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => items.GetEnumerator();
@@ -46,10 +43,7 @@ namespace Autodesk.Revit.DB
     public abstract class Definition
     {
         public string Name { get; set; } = "";
-        public ForgeTypeId DataType { get; set; } = new ForgeTypeId();
-        public ForgeTypeId GroupTypeId { get; set; } = new ForgeTypeId();
-        public ForgeTypeId GetDataType() => DataType;
-        public ForgeTypeId GetGroupTypeId() => GroupTypeId;
+        internal ForgeTypeId DataType { get; set; } = new ForgeTypeId();
     }
 
     public class InternalDefinition : Definition

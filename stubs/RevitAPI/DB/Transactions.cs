@@ -9,14 +9,12 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
         private bool disposed;
         public Transaction(Document document) : this(document, "") { }
-        public Transaction(Document document, string name) { this.document = document; Name = name; }
-        public string Name { get; private set; }
+        public Transaction(Document document, string name) { this.document = document; }
         public bool IsValidObject => !disposed;
         public TransactionStatus GetStatus() => status;
-        public TransactionStatus Start() => Start(Name);
+        public TransactionStatus Start() => Start("");
         public TransactionStatus Start(string name)
         {
-            Name = name;
             document.OpenTransactions++;
             return status = TransactionStatus.Started;
         }
@@ -41,7 +39,6 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
         private bool disposed;
         public SubTransaction(Document document) { }
-        public bool IsValidObject => !disposed;
         public TransactionStatus GetStatus() => status;
         public TransactionStatus Start() => status = TransactionStatus.Started;
         public TransactionStatus Commit() => status == TransactionStatus.Started ? status = TransactionStatus.Committed : status;
@@ -58,9 +55,7 @@ namespace Autodesk.Revit.DB
     {
         private TransactionStatus status = TransactionStatus.Uninitialized;
         private bool disposed;
-        public TransactionGroup(Document document, string name) { Name = name; }
-        public string Name { get; }
-        public bool IsValidObject => !disposed;
+        public TransactionGroup(Document document, string name) { }
         public TransactionStatus GetStatus() => status;
         public TransactionStatus Start() => status = TransactionStatus.Started;
         public TransactionStatus Commit() => status == TransactionStatus.Started ? status = TransactionStatus.Committed : status;

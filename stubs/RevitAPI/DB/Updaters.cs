@@ -3,18 +3,13 @@ namespace Autodesk.Revit.DB
 {
     public class AddInId
     {
-        private readonly Guid value;
-        public AddInId(Guid value) { this.value = value; }
-        public Guid GetGUID() => value;
+        public AddInId(Guid value) { }
     }
 
     public class UpdaterId : IEquatable<UpdaterId>
     {
-        public UpdaterId(AddInId addInId, Guid updaterGuid) { AddInId = addInId; UpdaterGuid = updaterGuid; }
-        private AddInId AddInId { get; }
-        private Guid UpdaterGuid { get; }
-        public AddInId GetAddInId() => AddInId;
-        public Guid GetGUID() => UpdaterGuid;
+        private readonly Guid UpdaterGuid;
+        public UpdaterId(AddInId addInId, Guid updaterGuid) { UpdaterGuid = updaterGuid; }
         public bool Equals(UpdaterId other) => other is not null && other.UpdaterGuid == UpdaterGuid;
         public override bool Equals(object obj) => Equals(obj as UpdaterId);
         public override int GetHashCode() => UpdaterGuid.GetHashCode();
@@ -49,18 +44,15 @@ namespace Autodesk.Revit.DB
 
     public class UpdaterData
     {
-        private readonly ICollection<ElementId> added, modified, deleted;
+        private readonly ICollection<ElementId> added, modified;
         private readonly Dictionary<ElementId, List<ChangeType>> changes;
-        public UpdaterData(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted, Dictionary<ElementId, List<ChangeType>> changes = null)
+        public UpdaterData(ICollection<ElementId> added, ICollection<ElementId> modified, Dictionary<ElementId, List<ChangeType>> changes = null)
         {
-            Document = document; this.added = added ?? new List<ElementId>(); this.modified = modified ?? new List<ElementId>(); this.deleted = deleted ?? new List<ElementId>();
+            this.added = added ?? new List<ElementId>(); this.modified = modified ?? new List<ElementId>();
             this.changes = changes ?? new Dictionary<ElementId, List<ChangeType>>();
         }
-        private Document Document { get; }
-        public Document GetDocument() => Document;
         public ICollection<ElementId> GetAddedElementIds() => added;
         public ICollection<ElementId> GetModifiedElementIds() => modified;
-        public ICollection<ElementId> GetDeletedElementIds() => deleted;
         public bool IsChangeTriggered(ElementId id, ChangeType type) => changes.TryGetValue(id, out var list) && list.Contains(type);
     }
 

@@ -3,7 +3,6 @@ namespace Autodesk.Revit.DB
 {
     public class XYZ
     {
-        public XYZ() { }
         public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
         public double X { get; }
         public double Y { get; }
@@ -15,12 +14,10 @@ namespace Autodesk.Revit.DB
         public XYZ Add(XYZ s) => new XYZ(X + s.X, Y + s.Y, Z + s.Z);
         public XYZ Subtract(XYZ s) => new XYZ(X - s.X, Y - s.Y, Z - s.Z);
         public XYZ Negate() => new XYZ(-X, -Y, -Z);
-        public XYZ Multiply(double v) => new XYZ(X * v, Y * v, Z * v);
-        public XYZ Divide(double v) => new XYZ(X / v, Y / v, Z / v);
         public double DotProduct(XYZ s) => X * s.X + Y * s.Y + Z * s.Z;
         public XYZ CrossProduct(XYZ s) => new XYZ(Y * s.Z - Z * s.Y, Z * s.X - X * s.Z, X * s.Y - Y * s.X);
         public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public XYZ Normalize() { double l = GetLength(); return l < 1e-12 ? new XYZ(X, Y, Z) : Divide(l); }
+        public XYZ Normalize() { double l = GetLength(); return l < 1e-12 ? new XYZ(X, Y, Z) : this / l; }
         public double DistanceTo(XYZ s) => Subtract(s).GetLength();
         public bool IsZeroLength() => GetLength() < 1e-9;
         public bool IsAlmostEqualTo(XYZ s) => IsAlmostEqualTo(s, 1e-9);
@@ -33,26 +30,20 @@ namespace Autodesk.Revit.DB
         public double AngleOnPlaneTo(XYZ right, XYZ normal)
         {
             XYZ n = normal.Normalize();
-            XYZ a = Subtract(n.Multiply(DotProduct(n))), b = right.Subtract(n.Multiply(right.DotProduct(n)));
+            XYZ a = this - n * DotProduct(n), b = right - n * right.DotProduct(n);
             double angle = Math.Atan2(n.DotProduct(a.CrossProduct(b)), a.DotProduct(b));
             return angle < 0 ? angle + 2 * Math.PI : angle;
         }
-        public double this[int i] => i == 0 ? X : i == 1 ? Y : i == 2 ? Z : throw new ArgumentOutOfRangeException(nameof(i));
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
         public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
         public static XYZ operator -(XYZ a) => a.Negate();
-        public static XYZ operator *(XYZ a, double v) => a.Multiply(v);
-        public static XYZ operator *(double v, XYZ a) => a.Multiply(v);
-        public static XYZ operator /(XYZ a, double v) => a.Divide(v);
+        public static XYZ operator *(XYZ a, double v) => new XYZ(a.X * v, a.Y * v, a.Z * v);
+        public static XYZ operator /(XYZ a, double v) => new XYZ(a.X / v, a.Y / v, a.Z / v);
         public override string ToString() => $"({X:0.000000000}, {Y:0.000000000}, {Z:0.000000000})";
     }
 
     public class Transform
     {
-        public Transform(Transform source)
-        {
-            Origin = source.Origin; BasisX = source.BasisX; BasisY = source.BasisY; BasisZ = source.BasisZ;
-        }
         private Transform(XYZ origin, XYZ x, XYZ y, XYZ z) { Origin = origin; BasisX = x; BasisY = y; BasisZ = z; }
         public XYZ Origin { get; set; }
         public XYZ BasisX { get; set; }
@@ -74,7 +65,6 @@ namespace Autodesk.Revit.DB
         public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
         public Transform Multiply(Transform right) =>
             new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
-        public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
         public Transform Inverse
         {
             get
