@@ -1,18 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Threading;
 
 namespace WELVANOR
 {
     /// <summary>
-    /// Task text and progress bar shown, not modally, while a VMTransaction runs a long job.
+    /// Task text and progress bar shown, not modally, while a VMTransaction runs a long job. A plain
+    /// class that builds its window in code, so a transaction loads no window type until one shows.
     /// </summary>
-    public partial class ProgressWindow
+    public class ProgressWindow
     {
         private MELRALOR.UI.Window Window;
+        private TextBlock TaskText;
+        private ProgressBar Bar;
 
         public ProgressWindow(string Text, double Maximum)
         {
-            InitializeComponent();
-            Window = new MELRALOR.UI.Window(VMREVIT.ProductName, "PROGRESS", this, true, false);
+            TaskText = new TextBlock { Margin = new Thickness(0, 0, 0, 5) };
+            Bar = new ProgressBar { Height = 20 };
+            StackPanel Panel = new StackPanel { Margin = new Thickness(10), Width = 300 };
+            Panel.Children.Add(TaskText);
+            Panel.Children.Add(Bar);
+            Window = new MELRALOR.UI.Window(VMREVIT.ProductName, "PROGRESS", Panel, true, false);
             // The job ends the window through Close; the user can't close it halfway.
             Window.CanClose = false;
             Window.Show();
@@ -50,7 +59,7 @@ namespace WELVANOR
         /// </summary>
         private void Refresh()
         {
-            Dispatcher.Invoke(() => { }, DispatcherPriority.Background);
+            Window.Dispatcher.Invoke(() => { }, DispatcherPriority.Background);
         }
     }
 }
