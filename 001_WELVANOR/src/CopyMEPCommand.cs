@@ -63,7 +63,7 @@ namespace WELVANOR
                 List<MepElement> newElements = new List<MepElement>();
 
                 // All copies go into one transaction, so they commit or roll back together.
-                using (VMTransaction transaction = new VMTransaction("MOVE MEP"))
+                using (VMTransaction transaction = new VMTransaction("COPY MEP"))
                 {
                     // Repeats one copy per picked destination until the user escapes or picks a
                     // point without an end connector.

@@ -533,7 +533,9 @@ namespace WELVANOR
             XYZ widthVec = straight1Con.CoordinateSystem.BasisX;
             XYZ normalVec = straight1Con.CoordinateSystem.BasisY;
 
-            if (angle > angle2)
+            // An axis is a line, so a direction at pi from it lies along it too: the axis with the
+            // smaller angle either way becomes the width vector.
+            if (Math.Abs(Math.Cos(angle)) < Math.Abs(Math.Cos(angle2)))
             {
                 widthVec = straight1Con.CoordinateSystem.BasisY;
                 normalVec = straight1Con.CoordinateSystem.BasisX;

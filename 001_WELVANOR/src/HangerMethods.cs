@@ -99,10 +99,9 @@ public static class HangerMethods {
 
         var bearerCenterline = host_info.GetBearerCenterline();
 
-        // IEEE remainder may be negative when the length is past the halfway point, so its
-        // magnitude is taken; this adds that amount, it does not reach the next multiple in every
-        // case.
-        double remainder = Math.Abs(Math.IEEERemainder(bearerCenterline.Length, Increment));
+        // What brings the bearer up to the next multiple of the increment; the ratio is rounded
+        // first so that a length already on a multiple is left as it is.
+        double remainder = Math.Ceiling(Math.Round(bearerCenterline.Length / Increment, 4)) * Increment - bearerCenterline.Length;
 
         var initialLocation = RevitMethods.Midpoint(bearerCenterline.GetEndPoint(0), bearerCenterline.GetEndPoint(1));
 
@@ -203,7 +202,7 @@ public static class HangerMethods {
                 var rodLength = rods.GetRodLength(0);
                 var diff = dimLength - rodLength;
                 var division = dimLength / Feet;
-                division = Math.Ceiling(division);
+                division = Math.Ceiling(Math.Round(division, 6));
                 var new_value = division * Feet - diff;
 
                 if (new_value > 0) {
@@ -226,7 +225,7 @@ public static class HangerMethods {
                 var rodLength = rods.GetRodLength(1);
                 var diff = dimLength - rodLength;
                 var division = dimLength / Feet;
-                division = Math.Ceiling(division);
+                division = Math.Ceiling(Math.Round(division, 6));
                 var new_value = division * Feet - diff;
 
                 if (new_value > 0) {
@@ -286,9 +285,8 @@ public static class HangerMethods {
         }
     }
     /// <summary>
-    /// The new rod length works out to the entered length plus the rod length plus the rod length
-    /// again minus the dimension... simplified: entered length + 2 × rod − dimension. Example: rod
-    /// 2, dimension 2.3, add 1 gives 2.7.
+    /// The offset between the dimension and the rod cancels out, so each rod becomes its own length
+    /// plus the entered length. Example: rod 2, dimension 2.3, add 1 gives 3.
     /// </summary>
     public static void AddRodLength(FabricationPart Hanger, double Feet) {
 

@@ -7,7 +7,7 @@ namespace WELVANOR;
 
 /// <summary>
 /// Pairs two parallel runs so hangers on the inside run can be stretched across to the outside run.
-/// Inside is the run whose start lies further back along the first run's direction.
+/// Inside is the run whose start lies further along the first run's direction.
 /// </summary>
 public class HangerRack
 {
@@ -29,8 +29,8 @@ public class HangerRack
         var run1_start = Run1.Straights.First().ConnectorManager.Connectors.GetEndConnectors().First(x => x.OppositeDirection().IsAlmostEqualTo(Run1.Direction, 0.1));
         var run2_start = Run2.Straights.First().ConnectorManager.Connectors.GetEndConnectors().First(x => x.OppositeDirection().IsAlmostEqualTo(Run1.Direction, 0.1));
 
-        // A negative or zero signed distance means the first run starts no later than the second,
-        // so it becomes the inside run.
+        // A negative or zero signed distance means the second run starts no later than the first,
+        // so the first becomes the inside run.
         double test = RevitMethods.VectorDistance(run1_start.Origin, run2_start.Origin, Run1.Direction);
         if (test <= 0) {
             InsideRun = Run1;

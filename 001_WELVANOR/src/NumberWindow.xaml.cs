@@ -26,10 +26,9 @@ namespace WELVANOR
         public static double AutoIncrementNumber = 1;
 
         /// <summary>
-        /// Built once, when the type is first used. A later change to the ServiceOption setting
-        /// shows up here only after the type is loaded again.
+        /// Built on each use, so a ServiceOption changed in the sort window applies to the next run.
         /// </summary>
-        public static List<FabricationPartCompareType> IgnoreFields = GetIgnoreFields();
+        public static List<FabricationPartCompareType> IgnoreFields => GetIgnoreFields();
         private readonly Window Window;
         /// <summary>
         /// Matches any run of characters other than digits and '.', so a typed chunk passes only if

@@ -169,12 +169,12 @@ namespace WELVANOR
 			// Already-packaged parts are dropped before couplings are trimmed, so the coupling
 			// check only sees free parts.
 			NewPackage.RemovePackagedElementsFromPath();
-			if (Properties.AssemblySettings.Default.ExcludeEndCouplings)
+			if (Properties.PackageSettings.Default.ExcludeEndCouplings)
 			{
 				NewPackage.RemoveEndCouplings();
 			}
 
-			if (Properties.AssemblySettings.Default.IncludeTaps)
+			if (Properties.PackageSettings.Default.IncludeTaps)
 			{
 				NewPackage.AddTaps();
 			}
@@ -256,7 +256,7 @@ namespace WELVANOR
 				.Where(x => x.Category.Parent == null).ToList();
 			if (GottenElements.Count > 0)
 			{
-				if (NewPackageType.IsAssembly)
+				if (!NewPackageType.IsAssembly)
 				{
 					NewPackage = new Package();
 					NewPackage.Number = NewName;

@@ -25,6 +25,8 @@ namespace WELVANOR
 
         public PackageType(string NewName) { Name = NewName; }
         public string ParameterName => VmPrefix + Name;
+        // Prompts and transaction names join the type into text by its name.
+        public override string ToString() => Name;
 
         /// <summary>
         /// "ASSEMBLY" is matched exactly and case-sensitively, so "Assembly" falls through to the

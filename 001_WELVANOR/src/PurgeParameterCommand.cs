@@ -32,9 +32,8 @@ namespace WELVANOR
             try
             {
                 var AllSharedParameters = new FilteredElementCollector(VMREVIT.Document).OfClass(typeof(SharedParameterElement)).Cast<SharedParameterElement>().ToList();
-                // Only the parameter name is uppercased, so typed text containing lowercase
-                // letters never matches.
-                var ParametersWithText = AllSharedParameters.Where(x => x.Name.ToUpper() == TextInputWindow.TextInputBox.Text);
+                // Both sides are upper-cased, so the match ignores case.
+                var ParametersWithText = AllSharedParameters.Where(x => x.Name.ToUpper() == TextInputWindow.TextInputBox.Text.ToUpper());
 
                 if (ParametersWithText.Any())
                 {
@@ -45,12 +44,11 @@ namespace WELVANOR
                         foreach (var ParameterWithText in ParametersWithText)
                         {
                             VMREVIT.Document.Delete(ParameterWithText.Id);
-
-                            // Commit sits inside the loop, so with more than one match the later
-                            // iterations delete after the transaction is already committed.
-                            t.Commit();
                         }
 
+                        // One commit after the loop, so every match is deleted inside the
+                        // transaction.
+                        t.Commit();
                     }
 
                     MessageBox Notification = new MessageBox(VMREVIT.ProductName, VMREVIT.ProductName, TextInputWindow.TextInputBox.Text + " PURGED", true);

@@ -295,16 +295,16 @@ namespace WELVANOR
             // When m is zero the tap is not checked at all.
             if (m == 0) { return; }
             double BootLimit = Math.Round(RevitMethods.InchOrMMToFeet(QCSettings.Default.MinimumBootLength), 4);
-            // The width multiple is tested first, so a tap that fails both rules gets only this
-            // flag.
-            if (m < Width * QCSettings.Default.MinimumBootMultiplier || topLength < Width * QCSettings.Default.MinimumBootMultiplier)
+            // Each rule runs only while its own check is on. The width multiple is tested first,
+            // so a tap that fails both rules gets only this flag.
+            if (QCSettings.Default.MinimumBootMultiplierCheck && (m < Width * QCSettings.Default.MinimumBootMultiplier || topLength < Width * QCSettings.Default.MinimumBootMultiplier))
             {
                 string error = VMParameters.GetStringValue(VMParameters.VmQC().GetParameterForElement(Part));
                 if (!string.IsNullOrEmpty(error)) { error += ","; }
                 VMParameters.VmQC().GetParameterForElement(Part)?.Set(error + "BOOT < WIDTH*" + QCSettings.Default.MinimumBootMultiplier.ToString());
                 return; 
             }
-            else if (m < BootLimit || topLength < BootLimit)
+            else if (QCSettings.Default.MinimumBootLengthCheck && (m < BootLimit || topLength < BootLimit))
             {
                 string error = VMParameters.GetStringValue(VMParameters.VmQC().GetParameterForElement(Part));
                 if (!string.IsNullOrEmpty(error)) { error += ","; }
@@ -329,14 +329,14 @@ namespace WELVANOR
             // A top length of zero or less is skipped instead of flagged.
             if (topLength <= 0) { return; }
             double BootLimit = Math.Round(RevitMethods.InchOrMMToFeet(QCSettings.Default.MinimumBootLength), 4);
-            if (topLength < Width * QCSettings.Default.MinimumBootMultiplier)
+            if (QCSettings.Default.MinimumBootMultiplierCheck && topLength < Width * QCSettings.Default.MinimumBootMultiplier)
             {
                 string error = VMParameters.GetStringValue(VMParameters.VmQC().GetParameterForElement(Part));
                 if (!string.IsNullOrEmpty(error)) { error += ","; }
                 VMParameters.VmQC().GetParameterForElement(Part)?.Set(error + "BOOT < WIDTH*" + QCSettings.Default.MinimumBootMultiplier.ToString());
                 return;
             }
-            else if (topLength < BootLimit)
+            else if (QCSettings.Default.MinimumBootLengthCheck && topLength < BootLimit)
             {
                 string error = VMParameters.GetStringValue(VMParameters.VmQC().GetParameterForElement(Part));
                 if (!string.IsNullOrEmpty(error)) { error += ","; }

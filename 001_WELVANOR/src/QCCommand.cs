@@ -40,7 +40,7 @@ namespace WELVANOR
                         if (window.MinimumStraightCheck) { QC.MinimumStraightCheck(Part); }
                         if (window.MaxTransitionOffsetAngleCheck) { QC.MaxTransitionOffsetAngleCheck(Part); }
                         if (window.MinimumThroatRadiusCheck) { QC.MinimumThroatRadiusCheck(Part); }
-                        if (window.MinimumBootMultiplierCheck) { QC.MinimumBootMultiplierCheck(Part); }
+                        if (window.MinimumBootMultiplierCheck || window.MinimumBootLengthCheck) { QC.MinimumBootMultiplierCheck(Part); }
                         if (window.MaximumPtrapDropCheck) { QC.MaximumPtrapDropCheck(Part); }
                         if (window.MissingPartNumberCheck) { QC.MissingPartNumberCheck(Part); }
                         if (window.DisconnectedCheck) { QC.DisconnectedCheck(Part); }

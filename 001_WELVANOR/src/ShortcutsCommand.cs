@@ -35,6 +35,14 @@ public class ShortcutsCommand : WELVANORExternalCommand
         string BelleFolderPath = UiApplication.Application.CurrentUsersDataFolderPath;
         string ShortcutsXMLPath = BelleFolderPath + "\\KeyboardShortcuts.xml";
 
+        MergeKeyboardShortcuts(ShortcutsXMLPath);
+
+        new MessageBox(VMREVIT.ProductName, VMREVIT.ProductName, "KEYBOARD SHORTCUTS SUCESSFULLY IMPORTED" + System.Environment.NewLine + System.Environment.NewLine + "RESTART REVIT FOR CHANGES TO TAKE EFFECT", true);
+    }
+
+    // The merge stays apart from the dialog above, so it loads no window type.
+    public static void MergeKeyboardShortcuts(string ShortcutsXMLPath)
+    {
         // With no existing file, the bundled default shortcuts are written first so the merge has
         // a base.
         if (!File.Exists(ShortcutsXMLPath))
@@ -59,7 +67,5 @@ public class ShortcutsCommand : WELVANORExternalCommand
            ));
 
         shortcuts.Save(ShortcutsXMLPath);
-
-        new MessageBox(VMREVIT.ProductName, VMREVIT.ProductName, "KEYBOARD SHORTCUTS SUCESSFULLY IMPORTED" + System.Environment.NewLine + System.Environment.NewLine + "RESTART REVIT FOR CHANGES TO TAKE EFFECT", true);
     }
 }

@@ -30,8 +30,7 @@ namespace WELVANOR {
 
         /// <summary>
         /// Fields missing from older saved data come back null; this restores usable defaults after
-        /// deserialization, though TitleBlock and SheetType get different values here than in the
-        /// initializers.
+        /// deserialization, though TitleBlock gets a different value here than in the initializer.
         /// </summary>
         [OnDeserialized]
         private void OnDeserializing(StreamingContext sc) {
@@ -39,7 +38,7 @@ namespace WELVANOR {
             if (Title == null) { Title = ""; }
             if (Prefix == null) { Prefix = ""; }
             if (Suffix == null) { Suffix = ""; }
-            if (SheetType == null) { SheetType = "ASSEMBLIES"; }
+            if (SheetType == null) { SheetType = "ASSEMBLY"; }
             if (Views == null) { Views = new List<VDCViewSetting>(); }
             if (Schedules == null) { Schedules = new List<VDCScheduleSetting>(); }
             if (Parameters == null) { Parameters = new List<EditableParameter>(); }

@@ -158,8 +158,8 @@ namespace WELVANOR
 
         /// <summary>
         /// A schedule counts as compatible only when it has a field bound to the VmSchedule shared
-        /// parameter and that field has a BeginsWith filter. SetVmScheduleParameter relies on that
-        /// filter to limit the rows to one package.
+        /// parameter and that field has the Contains filter that SetVmScheduleParameter adds to
+        /// limit the rows to the tagged elements.
         /// </summary>
         public static bool ScheduleIsVmCompatible(ViewSchedule Schedule)
         {
@@ -174,11 +174,11 @@ namespace WELVANOR
             {
                 // Only the first filter on that field is checked. If that filter is of any other
                 // type, the result is false, even when a later filter on the same field is
-                // BeginsWith.
+                // Contains.
                 ScheduleFilter VmFilter = Schedule.Definition.GetFilters().FirstOrDefault(x => x.FieldId == VmField.FieldId);
                 if (VmFilter != null)
                 {
-                    if (VmFilter.FilterType == ScheduleFilterType.BeginsWith)
+                    if (VmFilter.FilterType == ScheduleFilterType.Contains)
                     {
                         return true;
                     }

@@ -138,7 +138,7 @@ namespace WELVANOR
         {
             FileInfo file = new FileInfo(Path);
             string parent = file.Directory.FullName;
-            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(FolderPath));
+            System.IO.Directory.CreateDirectory(parent);
             FileStream FileStream = File.Create(Path);
             BinaryFormatter Formatter = new BinaryFormatter();
             Formatter.AssemblyFormat = FormatterAssemblyStyle.Simple;
@@ -179,12 +179,17 @@ namespace WELVANOR
             {
                 if (CreateNew)
                 {
-                    new MELRALOR.UI.MessageBox(VMREVIT.ProductName, VMREVIT.ProductName, $"INVALID VM SERVICES FILE{Environment.NewLine}DEFAULT VM SERVICES FILE LOADED", true);
+                    ShowInvalidFileMessage();
                     return new WELVANORDatabase(Info);
                 }
                 return null;
             }
             finally { FileStream.Close(); }
+        }
+        // The dialog stays out of Deserialize, so reading a file loads no window type.
+        private static void ShowInvalidFileMessage()
+        {
+            new MELRALOR.UI.MessageBox(VMREVIT.ProductName, VMREVIT.ProductName, $"INVALID VM SERVICES FILE{Environment.NewLine}DEFAULT VM SERVICES FILE LOADED", true);
         }
         public void Save()
         {

@@ -513,16 +513,11 @@
         }
         /// <summary>
         /// This keeps the multiplier in 0 to 7, that is 0 to 315 degrees in 45-degree steps.
-        /// Leaving the range in either direction resets it to 0: 7 + 1 gives 0, and 0 - 1 also
-        /// gives 0.
+        /// Leaving the range wraps round the full turn: 7 + 1 gives 0, and 0 - 1 gives 7.
         /// </summary>
         private static void AdjustLastAngleMultiplier(int Adjustment)
         {
-            LastAngleMultiplier += Adjustment;
-            if (LastAngleMultiplier > 7 || LastAngleMultiplier < 0)
-            {
-                LastAngleMultiplier = 0;
-            }
+            LastAngleMultiplier = (LastAngleMultiplier + Adjustment + 8) % 8;
         }
         public static void RotateForwards()
         {

@@ -47,7 +47,9 @@ namespace Autodesk.Revit.DB
 
     public class ProjectLocation : Element
     {
-        public Transform GetTotalTransform() => Transform.Identity;
+        // Host side: the shared coordinates of the project, as the survey point places them.
+        public Transform TotalTransform { get; set; } = Transform.Identity;
+        public Transform GetTotalTransform() => TotalTransform;
     }
 
     public class BasePoint : Element

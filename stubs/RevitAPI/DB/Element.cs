@@ -15,7 +15,9 @@ namespace Autodesk.Revit.DB
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
         public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         public virtual Location Location { get; set; }
-        public virtual BoundingBoxXYZ get_BoundingBox(View view) => null;
+        // Host side: the box Revit works out from the element's geometry; none unless set.
+        public BoundingBoxXYZ BoundingBox { get; set; }
+        public virtual BoundingBoxXYZ get_BoundingBox(View view) => BoundingBox;
         public virtual GeometryElement get_Geometry(Options options) => null;
         public bool IsHidden(View view) => view != null && view.IsElementHidden(Id);
         internal bool Deleted;

@@ -3,8 +3,29 @@ namespace Autodesk.Revit.DB
 {
     public static class ElementTransformUtils
     {
-        public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) => document.GetElement(elementToMove)?.Location?.Move(translation);
-        public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle) => document.GetElement(elementToRotate)?.Location?.Rotate(axis, angle);
+        public static void MoveElement(Document document, ElementId elementToMove, XYZ translation)
+        {
+            Element element = document.GetElement(elementToMove);
+            element?.Location?.Move(translation);
+            MoveConnectors(element, Transform.CreateTranslation(translation));
+        }
+        public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
+        {
+            Element element = document.GetElement(elementToRotate);
+            element?.Location?.Rotate(axis, angle);
+            MoveConnectors(element, Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
+        }
+        // The connectors of an MEP element travel with it.
+        private static void MoveConnectors(Element element, Transform transform)
+        {
+            ConnectorManager manager = element switch { MEPCurve c => c.ConnectorManager, FabricationPart p => p.ConnectorManager, FamilyInstance i => i.MEPModel?.ConnectorManager, _ => null };
+            if (manager == null) return;
+            foreach (Connector connector in manager.Connectors)
+            {
+                connector.Origin = transform.OfPoint(connector.Origin);
+                connector.CoordinateSystem = transform.Multiply(connector.CoordinateSystem);
+            }
+        }
         public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation) => CopyElements(document, new List<ElementId> { elementToCopy }, translation);
         public static ICollection<ElementId> CopyElements(Document document, ICollection<ElementId> elementsToCopy, XYZ translation)
             => Copy(document, elementsToCopy, document, translation);
@@ -18,7 +39,7 @@ namespace Autodesk.Revit.DB
                 var original = source.GetElement(id);
                 if (original == null) continue;
                 var copy = destination.AddElement(original.Copy());
-                if (!translation.IsZeroLength()) copy.Location?.Move(translation);
+                if (!translation.IsZeroLength()) { copy.Location?.Move(translation); MoveConnectors(copy, Transform.CreateTranslation(translation)); }
                 result.Add(copy.Id);
             }
             return result;

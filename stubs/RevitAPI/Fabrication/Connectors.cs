@@ -24,7 +24,7 @@ namespace Autodesk.Revit.DB
         public double Height { get; set; }
         public double Radius { get; set; }
         public double EngagementLength { get; set; }
-        public ConnectorSet AllRefs { get; } = new ConnectorSet();
+        public ConnectorSet AllRefs { get; private set; } = new ConnectorSet();
         public bool IsConnected => AllRefs.Size > 0;
         public void ConnectTo(Connector other)
         {
@@ -37,6 +37,8 @@ namespace Autodesk.Revit.DB
             other.AllRefs.Erase(this);
         }
         public FabricationConnectorInfo GetFabricationConnectorInfo() => fabricationInfo ??= new FabricationConnectorInfo();
+        // A copied element's connector: same state, connected to nothing.
+        internal Connector Copy() { var copy = (Connector)MemberwiseClone(); copy.AllRefs = new ConnectorSet(); return copy; }
     }
 
     public class ConnectorSet : IEnumerable
@@ -63,6 +65,12 @@ namespace Autodesk.Revit.DB
             connector.Owner = Owner;
             Connectors.Insert(connector);
             return connector;
+        }
+        internal ConnectorManager Copy(Element owner)
+        {
+            var copy = new ConnectorManager(owner);
+            foreach (Connector connector in Connectors) copy.AddConnector(connector.Copy());
+            return copy;
         }
     }
 }

@@ -106,6 +106,8 @@ namespace Autodesk.Revit.DB
         {
             FabricationPart hanger = Create(document, button, 0, (document.GetElement(hostId) ?? connector?.Owner)?.LevelId ?? ElementId.InvalidElementId);
             hanger.HostedInfo.HostId = hostId;
+            // The hanger sits on the host at the distance from the connector, inward along the host.
+            if (connector != null) hanger.Origin = connector.Origin - connector.CoordinateSystem.BasisZ * distance;
             return hanger;
         }
 

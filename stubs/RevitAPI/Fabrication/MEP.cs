@@ -6,7 +6,13 @@ namespace Autodesk.Revit.DB
     public class MEPCurve : Element
     {
         public MEPCurve() { ConnectorManager = new ConnectorManager(this); }
-        public ConnectorManager ConnectorManager { get; }
+        public ConnectorManager ConnectorManager { get; private set; }
+        protected internal override Element Copy()
+        {
+            var copy = (MEPCurve)base.Copy();
+            copy.ConnectorManager = ConnectorManager.Copy(copy);
+            return copy;
+        }
         public Level ReferenceLevel { get; set; }
     }
 

@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         private readonly List<ElementId> filters = new List<ElementId>();
         private readonly HashSet<ElementId> hidden = new HashSet<ElementId>(), temporaryHidden = new HashSet<ElementId>();
         private HashSet<ElementId> temporaryIsolated;
+        private readonly Dictionary<ElementId, OverrideGraphicSettings> elementOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         public bool IsTemplate { get; set; }
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
         public ElementId AssociatedAssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
@@ -33,7 +34,8 @@ namespace Autodesk.Revit.DB
         public void RemoveFilter(ElementId filterElementId) => filters.Remove(filterElementId);
         public void SetFilterVisibility(ElementId filterElementId, bool visibility) { }
         public void SetFilterOverrides(ElementId filterElementId, OverrideGraphicSettings overrides) { }
-        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrides) { }
+        public void SetElementOverrides(ElementId elementId, OverrideGraphicSettings overrides) => elementOverrides[elementId] = overrides;
+        public OverrideGraphicSettings GetElementOverrides(ElementId elementId) => elementOverrides.TryGetValue(elementId, out var o) ? o : new OverrideGraphicSettings();
 
         public void HideElements(ICollection<ElementId> elementIds) => hidden.UnionWith(elementIds);
         public void UnhideElements(ICollection<ElementId> elementIds) => hidden.ExceptWith(elementIds);
@@ -122,7 +124,8 @@ namespace Autodesk.Revit.DB
 
     public class OverrideGraphicSettings
     {
-        public OverrideGraphicSettings SetProjectionLineColor(Color color) => this;
+        public Color ProjectionLineColor { get; private set; } = Color.InvalidColorValue;
+        public OverrideGraphicSettings SetProjectionLineColor(Color color) { ProjectionLineColor = color; return this; }
         public OverrideGraphicSettings SetProjectionLineWeight(int lineWeight) => this;
         public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color) => this;
         public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId fillPatternId) => this;
@@ -151,7 +154,8 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<LinkElementId> tagged = new List<LinkElementId>();
         public ICollection<LinkElementId> GetTaggedElementIds() => tagged.ToList();
-        public XYZ TagHeadPosition { get; set; }
+        // The head is the tag's location, so moving the tag moves its head.
+        public XYZ TagHeadPosition { get => (Location as LocationPoint)?.Point; set => Location = new LocationPoint(value); }
         public TagOrientation TagOrientation { get; set; }
         public double RotationAngle { get; set; }
         public static IndependentTag Create(Document document, ElementId symbolId, ElementId ownerDBViewId, Reference referenceToTag, bool addLeader, TagOrientation tagOrientation, XYZ pnt)

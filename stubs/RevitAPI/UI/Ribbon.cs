@@ -42,8 +42,11 @@ namespace Autodesk.Revit.UI
 
     public abstract class RibbonButton : RibbonItem
     {
-        protected RibbonButton(ButtonData data) : base(data) { ItemText = data.Text; LargeImage = data.LargeImage; }
-        public ImageSource LargeImage { get; set; }
+        private readonly ButtonData data;
+        private ImageSource largeImage;
+        // The image stays with the button data until set, so a button is made without touching an image type.
+        protected RibbonButton(ButtonData data) : base(data) { ItemText = data.Text; this.data = data; }
+        public ImageSource LargeImage { get => largeImage ?? data.LargeImage; set => largeImage = value; }
     }
 
     public class PushButton : RibbonButton
