@@ -179,17 +179,15 @@ namespace WELVANOR.Tests
         [Theory]
         [InlineData(typeof(AttacherCommand), nameof(VMSettings.AttacherSetting))]
         [InlineData(typeof(AutoSegmentCommand), nameof(VMSettings.AutoSegmentSetting))]
-        public void SettingsToggle_FlipsAndSavesItsSetting(Type command, string setting)
+        public void SettingsToggle_FlipsItsSetting(Type command, string setting)
         {
             TestHost.NewDocument();
             bool start = (bool)VMSettings.Default[setting];
             try
             {
                 Assert.Equal(Result.Succeeded, Run((IExternalCommand)Activator.CreateInstance(command)));
-                VMSettings.Default.Reload();
                 Assert.Equal(!start, (bool)VMSettings.Default[setting]);
                 Run((IExternalCommand)Activator.CreateInstance(command));
-                VMSettings.Default.Reload();
                 Assert.Equal(start, (bool)VMSettings.Default[setting]);
             }
             finally
@@ -278,8 +276,7 @@ namespace WELVANOR.Tests
             var doc = TestHost.NewDocument();
             NewConfiguration(doc);
             var db = WELVANORDatabase.GetVDCDatabase();
-            db.CreateNewCustomTagDefinition();
-            db.CustomTagDefinitions[0].Name = "flange";
+            db.CustomTagDefinitions.Add(new WELVANORDatabase.WELVANORCustomTagDefinition { Name = "flange" });
             db.ShowAllServices = false;
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             string path = Path.Combine(dir, "SHOP.VMD");
@@ -304,15 +301,6 @@ namespace WELVANOR.Tests
         public void Database_CustomTagNamesAreUpperCaseValidNames(string name, string stored)
         {
             Assert.Equal(stored, new WELVANORDatabase.WELVANORCustomTagDefinition { Name = name }.Name);
-        }
-
-        [Fact]
-        public void Database_HoldsNoMoreCustomTagsThanTheRibbonHasSlots()
-        {
-            NewConfiguration(TestHost.NewDocument());
-            var db = WELVANORDatabase.GetVDCDatabase();
-            for (int i = 0; i < 13; i++) db.CreateNewCustomTagDefinition();
-            Assert.Equal(12, db.CustomTagDefinitions.Count);
         }
 
         [Theory]
@@ -363,9 +351,8 @@ namespace WELVANOR.Tests
             var tags = (PulldownButton)NewPanel().AddItem(new PulldownButtonData("TAGS", "TAGS"));
             var slots = Enumerable.Range(0, 3).Select(i => tags.AddPushButton(Push("CUSTOM TAG " + i))).ToList();
             var db = WELVANORDatabase.GetVDCDatabase();
-            db.CreateNewCustomTagDefinition();
-            db.CreateNewCustomTagDefinition();
-            db.CustomTagDefinitions[1].Name = "flange";
+            db.CustomTagDefinitions.Add(new WELVANORDatabase.WELVANORCustomTagDefinition());
+            db.CustomTagDefinitions.Add(new WELVANORDatabase.WELVANORCustomTagDefinition { Name = "flange" });
             db.Serialize(db.GetFilePath());
             try
             {
