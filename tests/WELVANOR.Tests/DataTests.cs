@@ -434,7 +434,9 @@ namespace WELVANOR.Tests
             foreach (Connector c in part.ConnectorManager.Connectors)
             {
                 XYZ z = c.Origin.X > 0 ? XYZ.BasisX : -XYZ.BasisX;
-                c.CoordinateSystem.BasisZ = z; c.CoordinateSystem.BasisX = XYZ.BasisZ.CrossProduct(z);
+                Transform frame = c.CoordinateSystem;
+                frame.BasisZ = z; frame.BasisX = XYZ.BasisZ.CrossProduct(z);
+                c.CoordinateSystem = frame;
             }
             if (angleDimension is double degrees)
             {

@@ -208,7 +208,7 @@ namespace WELVANOR.Tests
 
         [Theory]
         [InlineData(2.3, 2.0, 0.5, 2.2)]
-        [InlineData(5 * Inch, 5 * Inch, Inch, 5 * Inch)]  // already on a multiple
+        [InlineData(5.0 / 12, 5.0 / 12, Inch, 5.0 / 12)]  // already on a multiple
         public void RoundRodsRoundsTheDimensionUpAndKeepsItsOffset(double dim, double rod, double increment, double expected)
         {
             Document doc = TestHost.NewDocument();

@@ -19,7 +19,9 @@ namespace Autodesk.Revit.DB
         public Domain Domain { get; set; } = Domain.DomainHvac;
         public ConnectorProfileType Shape { get; set; } = ConnectorProfileType.Round;
         public XYZ Origin { get; set; } = XYZ.Zero;
-        public Transform CoordinateSystem { get; set; } = Transform.Identity;
+        // Revit hands out a new transform on each read, so a caller's changes don't reach the connector.
+        public Transform CoordinateSystem { get => coordinateSystem.Multiply(Transform.Identity); set => coordinateSystem = value; }
+        private Transform coordinateSystem = Transform.Identity;
         public double Width { get; set; }
         public double Height { get; set; }
         public double Radius { get; set; }
