@@ -6,5 +6,5 @@ namespace Autodesk.Revit.DB.Electrical { public class Conduit : Autodesk.Revit.D
 namespace Autodesk.Revit.DB.ExtensibleStorage { public class Schema { } }
 namespace Autodesk.Revit.DB.Mechanical { public class Duct : Autodesk.Revit.DB.MEPCurve { } }
 namespace Autodesk.Revit.DB.Plumbing { public class Pipe : Autodesk.Revit.DB.MEPCurve { } }
-namespace Autodesk.Revit.DB.Structure { public enum StructuralType { NonStructural } }
+namespace Autodesk.Revit.DB.Structure { public enum StructuralType { } }
 namespace Autodesk.Revit.DB.Visual { public class Asset { } }

@@ -125,9 +125,7 @@ namespace Autodesk.Revit.DB
 
     public class FamilyParameter
     {
-        public FamilyParameter(ElementId id, Definition definition) { Id = id; Definition = definition; }
         public ElementId Id { get; }
-        public Definition Definition { get; }
     }
 
     public class FamilyManager

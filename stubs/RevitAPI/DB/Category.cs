@@ -6,7 +6,7 @@ namespace Autodesk.Revit.DB
         public Category(ElementId id, string name) { Id = id; Name = name; }
         public ElementId Id { get; }
         public string Name { get; set; }
-        public Category Parent { get; set; }
+        public Category Parent { get; }
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.Settings.Categories.get_Item(categoryId);
         public static Category GetCategory(Document document, ElementId categoryId) => document.Settings.Categories.Find(categoryId);
         public override bool Equals(object obj) => obj is Category c && c.Id == Id;

@@ -8,8 +8,8 @@ namespace Autodesk.Revit.DB
         internal int OpenTransactions;
         public Document() { Settings = new Settings(); ParameterBindings = new BindingMap(this); }
         public string PathName { get; set; } = "";
-        public bool IsWorkshared { get; set; }
-        public bool IsFamilyDocument { get; set; }
+        public bool IsWorkshared { get; }
+        public bool IsFamilyDocument { get; }
         private bool closed;
         public bool IsValidObject => !closed;
         public bool IsModifiable => OpenTransactions > 0;
@@ -17,7 +17,7 @@ namespace Autodesk.Revit.DB
         public View ActiveView { get; set; }
         public Autodesk.Revit.ApplicationServices.Application Application { get; set; }
         public BindingMap ParameterBindings { get; }
-        public FamilyManager FamilyManager { get; set; }
+        public FamilyManager FamilyManager { get; }
         private readonly Units units = new Units();
         private readonly WorksetTable worksetTable = new WorksetTable();
         public IEnumerable<Element> Elements => elements.Values;
@@ -36,10 +36,9 @@ namespace Autodesk.Revit.DB
             e.Deleted = true;
             return new List<ElementId> { elementId };
         }
-        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds) => elementIds.ToList().SelectMany(Delete).ToList();
         public void Regenerate() { }
         public bool Close(bool saveModified) { closed = true; return true; }
-        public ProjectLocation ActiveProjectLocation { get; set; } = new ProjectLocation();
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
         internal BasePoint ProjectBasePoint { get; } = new BasePoint();
         public Units GetUnits() => units;
         public WorksetTable GetWorksetTable() => worksetTable;

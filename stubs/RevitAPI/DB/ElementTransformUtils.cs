@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum DuplicateTypeAction { Abort, UseDestinationTypes }
+    public enum DuplicateTypeAction { UseDestinationTypes }
 
     public class DuplicateTypeNamesHandlerArgs
     {

@@ -24,13 +24,13 @@ namespace Autodesk.Revit.DB
 
     public class FamilyInstance : Element
     {
-        public FamilySymbol Symbol { get; set; }
+        public FamilySymbol Symbol { get; }
         public MEPModel MEPModel { get; set; }
     }
 
     public class Level : Element
     {
-        public double Elevation { get; set; }
+        public double Elevation { get; }
     }
 
     public class Material : Element

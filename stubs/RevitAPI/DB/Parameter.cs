@@ -1,7 +1,7 @@
 // Stand-in for the Revit 2026 host API (RevitAPI.dll): Parameter, ParameterSet and definitions.
 namespace Autodesk.Revit.DB
 {
-    public enum StorageType { None, Integer, Double, String, ElementId }
+    public enum StorageType { Integer, Double, String, ElementId }
 
     public class Parameter
     {
@@ -16,11 +16,11 @@ namespace Autodesk.Revit.DB
             get => id ?? (Definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID ? new ElementId(d.BuiltInParameter) : ElementId.InvalidElementId);
             set => id = value;
         }
-        public bool IsReadOnly { get; set; }
+        public bool IsReadOnly { get; }
         public bool IsShared { get; set; }
         public Guid GUID { get; set; }
         public bool HasValue => value != null;
-        public string ValueString { get; set; }
+        public string ValueString { get; }
         public bool Set(double v) { if (IsReadOnly || StorageType != StorageType.Double) return false; value = v; return true; }
         public bool Set(int v) { if (IsReadOnly || StorageType != StorageType.Integer) return false; value = v; return true; }
         public bool Set(string v) { if (IsReadOnly || StorageType != StorageType.String) return false; value = v; return true; }

@@ -1,7 +1,7 @@
 // Stand-in for the Revit 2026 host API (RevitAPI.dll): transactions. Rolling back undoes nothing here.
 namespace Autodesk.Revit.DB
 {
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
     public class Transaction : IDisposable
     {
@@ -39,7 +39,6 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
         private bool disposed;
         public SubTransaction(Document document) { }
-        public TransactionStatus GetStatus() => status;
         public TransactionStatus Start() => status = TransactionStatus.Started;
         public TransactionStatus Commit() => status == TransactionStatus.Started ? status = TransactionStatus.Committed : status;
         public TransactionStatus RollBack() => status == TransactionStatus.Started ? status = TransactionStatus.RolledBack : status;
@@ -56,7 +55,6 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
         private bool disposed;
         public TransactionGroup(Document document, string name) { }
-        public TransactionStatus GetStatus() => status;
         public TransactionStatus Start() => status = TransactionStatus.Started;
         public TransactionStatus Commit() => status == TransactionStatus.Started ? status = TransactionStatus.Committed : status;
         public TransactionStatus Assimilate() => Commit();

@@ -15,7 +15,7 @@ namespace Autodesk.Revit.DB
         public override int GetHashCode() => UpdaterGuid.GetHashCode();
     }
 
-    public enum ChangePriority { GridsLevelsReferencePlanes, Annotations, Views, FloorsRoofsStructuralWalls, Structure, DoorsOpeningsWindows, MEPAccessoriesFittingsSegmentsWires, MEPFixtures, MEPSystems, MEPCalculationType, Rebar, FreeFormElements, RoomsSpacesZones, FabricationPart }
+    public enum ChangePriority { FabricationPart }
 
     public class ChangeType
     {

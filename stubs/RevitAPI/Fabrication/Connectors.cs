@@ -5,8 +5,8 @@ namespace Autodesk.Revit.DB
 {
     public enum ConnectorProfileType { Invalid = -1, Round = 0, Rectangular = 1, Oval = 2 }
     public enum ConnectorType { End = 1, Curve = 2 }
-    public enum Domain { DomainUndefined, DomainHvac, DomainElectrical, DomainPiping, DomainCableTrayConduit }
-    public enum ConnectorDomainType { Undefined, Hvac, Electrical, Piping, CableTrayConduit }
+    public enum Domain { DomainHvac, DomainElectrical, DomainPiping, DomainCableTrayConduit }
+    public enum ConnectorDomainType { Undefined, Piping }
 
     public class Connector
     {
@@ -25,7 +25,7 @@ namespace Autodesk.Revit.DB
         public double Width { get; set; }
         public double Height { get; set; }
         public double Radius { get; set; }
-        public double EngagementLength { get; set; }
+        public double EngagementLength { get; }
         public ConnectorSet AllRefs { get; private set; } = new ConnectorSet();
         public bool IsConnected => AllRefs.Size > 0;
         public void ConnectTo(Connector other)

@@ -14,8 +14,8 @@ namespace Autodesk.Revit.DB
             document == null ? null : configurations.GetValue(document, _ => new FabricationConfiguration());
 
         public string Name { get; set; } = "";
-        public string Profile { get; set; } = "";
-        public FabricationConfigurationInfo Info { get; set; } = new FabricationConfigurationInfo();
+        public string Profile { get; } = "";
+        public FabricationConfigurationInfo Info { get; } = new FabricationConfigurationInfo();
         public List<FabricationService> Services { get; } = new List<FabricationService>();
         public Dictionary<int, string> ServiceTypes { get; } = new Dictionary<int, string>();
         public Dictionary<int, (string Name, string Group)> Materials { get; } = new Dictionary<int, (string, string)>();
@@ -57,8 +57,8 @@ namespace Autodesk.Revit.DB
     {
         public string Name { get; set; } = "";
         public Guid GUID { get; set; }
-        public double Version { get; set; }
-        public string Path { get; set; } = "";
+        public double Version { get; }
+        public string Path { get; } = "";
         public UnitSystem UnitSystem { get; set; } = UnitSystem.Imperial;
         public static FabricationConfigurationInfo FindSourceFabricationConfiguration(FabricationConfigurationInfo info) =>
             string.IsNullOrEmpty(info?.Path) ? null : info;
@@ -84,16 +84,16 @@ namespace Autodesk.Revit.DB
         public bool IsStraight { get; set; }
         public bool IsAHanger { get; set; }
         public bool IsATap { get; set; }
-        public bool IsValidObject { get; set; } = true;
+        public bool IsValidObject { get; } = true;
         public bool IsValid() => IsValidObject;
     }
 
     public class FabricationDimensionDefinition
     {
         public string Name { get; set; } = "";
-        public FabricationDimensionType Type { get; set; }
+        public FabricationDimensionType Type { get; }
         public FabricationDimensionUnitType UnitType { get; set; }
-        public bool IsModifiable { get; set; } = true;
+        public bool IsModifiable { get; } = true;
         public List<string> CalculatedOptions { get; } = new List<string>();
     }
 
@@ -110,7 +110,7 @@ namespace Autodesk.Revit.DB
         public List<double> RodLengths { get; } = new List<double>();
         public int RodCount => RodEndPositions.Count;
         public bool CanRodsBeHosted { get; set; }
-        public bool IsAttachedToStructure { get; set; }
+        public bool IsAttachedToStructure { get; }
         public XYZ GetRodEndPosition(int rodIndex) => RodEndPositions[rodIndex];
         public double GetRodLength(int rodIndex) => rodIndex < RodLengths.Count ? RodLengths[rodIndex] : 0;
         public void SetRodLength(int rodIndex, double length)
@@ -147,13 +147,13 @@ namespace Autodesk.Revit.DB.Fabrication
 
     public class FabricationAncillaryUsage
     {
-        public int AncillaryId { get; set; }
-        public FabricationAncillaryType Type { get; set; }
-        public double Length { get; set; }
-        public double AncillaryWidthOrDiameter { get; set; }
-        public double AncillaryDepth { get; set; }
-        public string ProductCode { get; set; } = "";
-        public double Quantity { get; set; }
+        public int AncillaryId { get; }
+        public FabricationAncillaryType Type { get; }
+        public double Length { get; }
+        public double AncillaryWidthOrDiameter { get; }
+        public double AncillaryDepth { get; }
+        public string ProductCode { get; } = "";
+        public double Quantity { get; }
     }
 
     public class FabricationSaveJobOptions

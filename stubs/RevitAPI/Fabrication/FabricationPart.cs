@@ -26,43 +26,43 @@ namespace Autodesk.Revit.DB
         public string ItemNumber { get; set; } = "";
         public string Notes { get; set; } = "";
         public string SpoolName { get; set; } = "";
-        public string Alias { get; set; } = "";
+        public string Alias { get; } = "";
         public string Size { get; set; } = "";
         public int ServiceId { get; set; }
-        public int ServiceType { get; set; }
-        public string ServiceAbbreviation { get; set; } = "";
+        public int ServiceType { get; }
+        public string ServiceAbbreviation { get; } = "";
         public int Specification { get; set; }
         public int Material { get; set; }
         public double MaterialThickness { get; set; }
         public int InsulationSpecification { get; set; }
         public double InsulationThickness { get; set; }
-        public string InsulationType { get; set; } = "";
-        public double LiningThickness { get; set; }
-        public string LiningType { get; set; } = "";
-        public bool HasDoubleWall { get; set; }
-        public int DoubleWallMaterial { get; set; }
-        public double DoubleWallMaterialThickness { get; set; }
-        public double DoubleWallMaterialArea { get; set; }
+        public string InsulationType { get; } = "";
+        public double LiningThickness { get; }
+        public string LiningType { get; } = "";
+        public bool HasDoubleWall { get; }
+        public int DoubleWallMaterial { get; }
+        public double DoubleWallMaterialThickness { get; }
+        public double DoubleWallMaterialArea { get; }
         public int PartStatus { get; set; }
-        public int CutType { get; set; }
-        public bool IsBoughtOut { get; set; }
+        public int CutType { get; }
+        public bool IsBoughtOut { get; }
         public ConnectorDomainType DomainType { get; set; }
-        public double LevelOffset { get; set; }
+        public double LevelOffset { get; }
         public double CenterlineLength { get; set; }
-        public double TopOfPartElevation { get; set; }
-        public double BottomOfPartElevation { get; set; }
-        public double Slope { get; set; }
+        public double TopOfPartElevation { get; }
+        public double BottomOfPartElevation { get; }
+        public double Slope { get; }
         public double Weight { get; set; }
-        public double SheetMetalArea { get; set; }
-        public int HangerRodKit { get; set; }
-        public string ProductCode { get; set; } = "";
+        public double SheetMetalArea { get; }
+        public int HangerRodKit { get; }
+        public string ProductCode { get; } = "";
         public string ProductShortDescription { get; set; } = "";
         public int ProductListEntry { get; set; } = -1;
         public List<string> ProductListEntryNames { get; } = new List<string>();
         public List<FabricationDimensionDefinition> Dimensions { get; } = new List<FabricationDimensionDefinition>();
         public List<FabricationAncillaryUsage> AncillaryUsages { get; } = new List<FabricationAncillaryUsage>();
-        public FabricationRodInfo RodInfo { get; set; } = new FabricationRodInfo();
-        public FabricationHostedInfo HostedInfo { get; set; } = new FabricationHostedInfo();
+        public FabricationRodInfo RodInfo { get; } = new FabricationRodInfo();
+        public FabricationHostedInfo HostedInfo { get; } = new FabricationHostedInfo();
 
         public bool IsAHanger() => Button?.IsAHanger ?? false;
         public bool IsAStraight() => Button?.IsStraight ?? false;

@@ -13,7 +13,7 @@ namespace Autodesk.Revit.DB
             copy.ConnectorManager = ConnectorManager.Copy(copy);
             return copy;
         }
-        public Level ReferenceLevel { get; set; }
+        public Level ReferenceLevel { get; }
     }
 
     public class MEPModel

@@ -14,7 +14,7 @@ namespace Autodesk.Revit.DB
 
     public class BoundingBoxUV
     {
-        public UV Min { get; set; } = new UV(0, 0);
+        public UV Min { get; } = new UV(0, 0);
         public UV Max { get; set; } = new UV(0, 0);
     }
 
@@ -126,7 +126,6 @@ namespace Autodesk.Revit.DB
     public class MeshTriangle
     {
         private readonly uint[] indices;
-        public MeshTriangle(uint index0, uint index1, uint index2) { indices = new[] { index0, index1, index2 }; }
         public uint get_Index(int index) => indices[index];
     }
 

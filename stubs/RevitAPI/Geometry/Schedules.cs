@@ -28,8 +28,8 @@ namespace Autodesk.Revit.DB
         private readonly List<ScheduleField> fields = new List<ScheduleField>();
         private readonly List<ScheduleFilter> filters = new List<ScheduleFilter>();
         public ElementId CategoryId { get; set; } = ElementId.InvalidElementId;
-        public bool IsMaterialTakeoff { get; set; }
-        public bool IsKeySchedule { get; set; }
+        public bool IsMaterialTakeoff { get; }
+        public bool IsKeySchedule { get; }
         public int GetFieldCount() => fields.Count;
         public ScheduleField GetField(int index) => fields[index];
         public ScheduleField AddField(ScheduleFieldType fieldType, ElementId parameterId)

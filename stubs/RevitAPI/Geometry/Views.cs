@@ -2,7 +2,7 @@
 namespace Autodesk.Revit.DB
 {
     public enum ViewFamily { ThreeDimensional, Section, Detail, FloorPlan }
-    public enum DisplayStyle { Shading }
+    public enum DisplayStyle { }
 
     public class View : Element
     {
@@ -62,7 +62,7 @@ namespace Autodesk.Revit.DB
     public class View3D : View
     {
         public bool IsLocked { get; set; }
-        public bool IsPerspective { get; set; }
+        public bool IsPerspective { get; }
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId) =>
             Add(document, new View3D { ViewDirection = new XYZ(-1, 1, 1).Normalize(), UpDirection = new XYZ(1, -1, 2).Normalize() }, viewFamilyTypeId);
         public void SetOrientation(ViewOrientation3D newViewOrientation3D)
@@ -114,7 +114,7 @@ namespace Autodesk.Revit.DB
 
     public class ViewFamilyType : ElementType
     {
-        public ViewFamily ViewFamily { get; set; }
+        public ViewFamily ViewFamily { get; }
     }
 
     public class SketchPlane : Element
@@ -133,12 +133,12 @@ namespace Autodesk.Revit.DB
 
     public class FillPattern
     {
-        public bool IsSolidFill { get; set; }
+        public bool IsSolidFill { get; }
     }
 
     public class FillPatternElement : Element
     {
-        public FillPattern FillPattern { get; set; } = new FillPattern();
+        public FillPattern FillPattern { get; } = new FillPattern();
         public FillPattern GetFillPattern() => FillPattern;
     }
 

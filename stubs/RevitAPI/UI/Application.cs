@@ -8,9 +8,9 @@ namespace Autodesk.Revit.ApplicationServices
     public class Application
     {
         public static bool IsLoggedIn => false;
-        public string Username { get; set; } = Environment.UserName;
+        public string Username { get; } = Environment.UserName;
         public string SharedParametersFilename { get; set; } = "";
-        public string CurrentUsersDataFolderPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "Revit", "Autodesk Revit 2026");
+        public string CurrentUsersDataFolderPath { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "Revit", "Autodesk Revit 2026");
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         // Host side: the document of the active view, which UIApplication.ActiveUIDocument shows.
         public Document ActiveDocument { get; set; }
@@ -33,7 +33,6 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
         public void RaiseApplicationInitialized() => ApplicationInitialized?.Invoke(application, new ApplicationInitializedEventArgs());
-        public void RaiseDocumentChanged() => DocumentChanged?.Invoke(application, new DocumentChangedEventArgs());
     }
 }
 
