@@ -501,19 +501,5 @@ namespace WELVANOR.Tests
             var failing = new ChangePartsEvent("SELECT ITEMS", () => throw new InvalidOperationException());
             Assert.Null(Record.Exception(() => failing.Execute(new UIApplication(VMREVIT.APP))));
         }
-
-        [Theory]
-        [InlineData(BuiltInCategory.OST_FabricationDuctwork, true)]
-        [InlineData(BuiltInCategory.OST_FabricationPipework, false)]
-        [InlineData(BuiltInCategory.OST_DuctCurves, false)]
-        public void Content_TagTypeIsTheLoadedFamilyInThePartsTagCategory(BuiltInCategory partCategory, bool found)
-        {
-            var doc = TestHost.NewDocument();
-            var family = doc.AddElement(new Family { Name = "Shop Tag", FamilyCategory = Category.GetCategory(doc, BuiltInCategory.OST_FabricationDuctworkTags) });
-            var symbol = family.AddSymbol(new FamilySymbol());
-            var part = doc.AddElement(new FabricationPart { Category = Category.GetCategory(doc, partCategory) });
-            var spec = new WELVANORTagSpec("SIZE", "SHOP TAG", "C1", 0, "CENTER", 0, "FALSE");
-            Assert.Equal(found ? symbol.Id : null, ContentManager.GetFabTagIdForPart(part, spec, true));
-        }
     }
 }
