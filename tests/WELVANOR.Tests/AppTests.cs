@@ -29,14 +29,6 @@ namespace WELVANOR.Tests
             return command.Execute(new ExternalCommandData(new UIApplication(VMREVIT.APP)), ref message, new ElementSet());
         }
 
-        private static FabricationConfiguration NewConfiguration(Document doc)
-        {
-            var config = doc.FabConfig();
-            config.Name = "SHOP";
-            config.Info.GUID = Guid.NewGuid();
-            return config;
-        }
-
         private static RibbonPanel NewPanel()
         {
             var host = new UIControlledApplication("2026");
@@ -262,7 +254,7 @@ namespace WELVANOR.Tests
             var doc = TestHost.NewDocument();
             Assert.Null(WELVANORDatabase.GetVDCDatabase());
 
-            var config = NewConfiguration(doc);
+            var config = TestHost.NewConfiguration(doc);
             config.Info.UnitSystem = UnitSystem.Metric;
             var db = WELVANORDatabase.GetVDCDatabase();
             Assert.Equal(config.Info.GUID.ToString().ToUpper(), db.GUID);
@@ -274,7 +266,7 @@ namespace WELVANOR.Tests
         public void Database_FileRoundTripKeepsItsSettings_AndABadFileReadsAsNone()
         {
             var doc = TestHost.NewDocument();
-            NewConfiguration(doc);
+            TestHost.NewConfiguration(doc);
             var db = WELVANORDatabase.GetVDCDatabase();
             db.CustomTagDefinitions.Add(new WELVANORDatabase.WELVANORCustomTagDefinition { Name = "flange" });
             db.ShowAllServices = false;
@@ -317,7 +309,7 @@ namespace WELVANOR.Tests
         [Fact]
         public void Services_LoadedOnesAreTheLoadedServicesByName()
         {
-            var config = NewConfiguration(TestHost.NewDocument());
+            var config = TestHost.NewConfiguration(TestHost.NewDocument());
             config.Services.Add(new FabricationService { Name = "Z", ServiceId = 1 });
             config.Services.Add(new FabricationService { Name = "Y", ServiceId = 2, IsLoaded = false });
             config.Services.Add(new FabricationService { Name = "X", ServiceId = 3 });
@@ -347,7 +339,7 @@ namespace WELVANOR.Tests
         [Fact]
         public void Ribbon_CustomTagSlotsShowTheSavedDefinitionsInOrder()
         {
-            NewConfiguration(TestHost.NewDocument());
+            TestHost.NewConfiguration(TestHost.NewDocument());
             var tags = (PulldownButton)NewPanel().AddItem(new PulldownButtonData("TAGS", "TAGS"));
             var slots = Enumerable.Range(0, 3).Select(i => tags.AddPushButton(Push("CUSTOM TAG " + i))).ToList();
             var db = WELVANORDatabase.GetVDCDatabase();

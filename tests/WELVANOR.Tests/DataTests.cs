@@ -21,9 +21,7 @@ namespace WELVANOR.Tests
         private static Document NewDocument()
         {
             Document doc = TestHost.NewDocument();
-            FabricationConfiguration config = doc.FabConfig();
-            config.Name = "TEST";
-            config.Info.GUID = Guid.NewGuid();
+            TestHost.NewConfiguration(doc);
             if (typeof(VMMonitor).GetField("MEPElementUpdater", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null)
             {
                 VMREVIT.UICAPP ??= new UIControlledApplication("2026");

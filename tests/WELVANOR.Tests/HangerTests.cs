@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 
 namespace WELVANOR.Tests
@@ -21,15 +20,12 @@ namespace WELVANOR.Tests
         private static (Document Doc, WELVANORDatabase DB, VMRDBService Service) Setup()
         {
             Document doc = TestHost.NewDocument();
-            FabricationConfiguration config = doc.FabConfig();
-            config.Name = "CONFIG";
-            config.Info.GUID = Guid.NewGuid();
+            FabricationConfiguration config = TestHost.NewConfiguration(doc);
             WELVANORDatabase db = WELVANORDatabase.GetVDCDatabase();
             var fabService = new FabricationService { Name = "HVAC: SUPPLY", ServiceId = 1 };
             fabService.Palettes.Add(new List<FabricationServiceButton> { new() { Name = "Straight", ServiceId = 1, IsStraight = true }, new() { Name = "Clevis", ServiceId = 1, IsAHanger = true } });
             config.Services.Add(fabService);
-            var service = (VMRDBService)RuntimeHelpers.GetUninitializedObject(typeof(VMRDBService));
-            typeof(VMRDBService).GetField("ID").SetValue(service, 1);
+            var service = TestHost.BareService(1);
             service.RoundHangerSpecs = new List<WELVANORHangerSpec> { new() { Type = "CLEVIS", MaxSize = 12, MaxSpacing = 48, MinSpacing = 12, JointOffset = 6 } };
             db.Services.Add(service);
             return (doc, db, service);

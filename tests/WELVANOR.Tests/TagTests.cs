@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 
 namespace WELVANOR.Tests
@@ -21,14 +20,11 @@ namespace WELVANOR.Tests
         private static (Document Doc, WELVANORDatabase DB, VMRDBService Service) Setup()
         {
             Document doc = TestHost.NewDocument();
-            FabricationConfiguration config = doc.FabConfig();
-            config.Name = "CONFIG";
-            config.Info.GUID = Guid.NewGuid();
+            FabricationConfiguration config = TestHost.NewConfiguration(doc);
             doc.ActiveView = doc.AddElement(new ViewPlan());
             WELVANORDatabase db = WELVANORDatabase.GetVDCDatabase();
             config.Services.Add(new FabricationService { Name = "SUPPLY", ServiceId = 1 });
-            var service = (VMRDBService)RuntimeHelpers.GetUninitializedObject(typeof(VMRDBService));
-            typeof(VMRDBService).GetField("ID").SetValue(service, 1);
+            var service = TestHost.BareService(1);
             service.RectDuctworkTagSpecs = WELVANORTagSpec.GetRectDefaultTagSpecs("DUCT");
             service.RoundPipeworkTagSpecs = WELVANORTagSpec.GetRoundDefaultTagSpecs("PIPE");
             service.OvalElectricalTagSpecs = WELVANORTagSpec.GetRectDefaultTagSpecs("ELECTRICAL");

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 
@@ -20,6 +21,28 @@ namespace WELVANOR.Tests
             VMREVIT.APP = app;
             VMREVIT.Document = doc;
             return doc;
+        }
+
+        /// <summary>
+        /// Names the document's fabrication configuration and gives it an id, as the database needs.
+        /// </summary>
+        public static FabricationConfiguration NewConfiguration(Document doc)
+        {
+            FabricationConfiguration config = doc.FabConfig();
+            config.Name = "CONFIG";
+            config.Info.GUID = Guid.NewGuid();
+            return config;
+        }
+
+        /// <summary>
+        /// A database service made bare: VMRDBService's field initialisers use WPF colours, so its
+        /// constructor can't run here. Tests give it the lists they need.
+        /// </summary>
+        public static VMRDBService BareService(int id)
+        {
+            var service = (VMRDBService)RuntimeHelpers.GetUninitializedObject(typeof(VMRDBService));
+            typeof(VMRDBService).GetField("ID").SetValue(service, id);
+            return service;
         }
     }
 }
