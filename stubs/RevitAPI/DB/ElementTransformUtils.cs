@@ -39,7 +39,7 @@ namespace Autodesk.Revit.DB
                 var original = source.GetElement(id);
                 if (original == null) continue;
                 var copy = destination.AddElement(original.Copy());
-                if (!translation.IsZeroLength()) { copy.Location?.Move(translation); MoveConnectors(copy, Transform.CreateTranslation(translation)); }
+                if (!translation.IsZeroLength()) MoveElement(destination, copy.Id, translation);
                 result.Add(copy.Id);
             }
             return result;
