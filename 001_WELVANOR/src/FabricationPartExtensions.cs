@@ -358,7 +358,7 @@ namespace WELVANOR
         public static bool HasRadiusDimension(this FabricationPart Part)
         {
             IList<FabricationDimensionDefinition> Dimensions = Part.GetDimensions();
-            List<FabricationDimensionDefinition> RadiusDimensions = Dimensions.Where(x => x.Name.ToUpper().Contains("RADIUS") && x.Type == FabricationDimensionType.Fixed && x.UnitType == FabricationDimensionUnitType.Length).ToList();
+            List<FabricationDimensionDefinition> RadiusDimensions = Dimensions.Where(x => x.Name.ToUpper().Contains("RADIUS") && x.Type == FabricationDimensionType.Fixed && x.UnitType == FabricationDimensionUnitType.Linear).ToList();
             if (RadiusDimensions.Any())
             {
                 return true;
@@ -374,7 +374,7 @@ namespace WELVANOR
         public static bool HasEXT(this FabricationPart Part, int Index)
         {
             IList<FabricationDimensionDefinition> Dimensions = Part.GetDimensions();
-            List<FabricationDimensionDefinition> ExtensionDimensions = Dimensions.Where(x => x.Name.ToUpper().Contains("EXTENSION") && x.Type == FabricationDimensionType.Fixed && x.UnitType == FabricationDimensionUnitType.Length).ToList();
+            List<FabricationDimensionDefinition> ExtensionDimensions = Dimensions.Where(x => x.Name.ToUpper().Contains("EXTENSION") && x.Type == FabricationDimensionType.Fixed && x.UnitType == FabricationDimensionUnitType.Linear).ToList();
             for (int I = 0; I < ExtensionDimensions.Count(); I++)
             {
                 if (I == Index)

@@ -92,7 +92,7 @@ namespace WELVANOR
 
             // Only string custom data can hold the numbers written here. Distinct drops repeated
             // names, which would otherwise show twice in the list.
-            var fields = WELVANORCustomData.GetAllCustomData().Where(x => x.GetDataType() == FabricationCustomDataType.String)
+            var fields = WELVANORCustomData.GetAllCustomData().Where(x => x.GetDataType() == FabricationCustomDataType.Text)
                 .Select(y => y.GetName()).Distinct().ToList();
             fields.Insert(0, "ITEM NUMBER");
             NumberFieldBox.ItemsSource = fields;

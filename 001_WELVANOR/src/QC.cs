@@ -229,7 +229,7 @@ namespace WELVANOR
             var Dims = Part.GetDimensions();
             // The first dimension that has angle units and whose name contains "ANGLE" is used;
             // parts without one are not checked.
-            FabricationDimensionDefinition AngleDim = Dims.FirstOrDefault(x => x.UnitType == FabricationDimensionUnitType.ANGLE && x.Name.ToUpper().Contains("ANGLE"));
+            FabricationDimensionDefinition AngleDim = Dims.FirstOrDefault(x => x.UnitType == FabricationDimensionUnitType.Angular && x.Name.ToUpper().Contains("ANGLE"));
             if (AngleDim != null)
             {
                 double Angle = Part.GetDimensionValue(AngleDim).RadiansToDegrees();
@@ -246,7 +246,7 @@ namespace WELVANOR
         {
             if (Part.ItemCustomId != 30 && Part.ItemCustomId != 68) { return; }
             var Dims = Part.GetDimensions();
-            FabricationDimensionDefinition AngleDim = Dims.FirstOrDefault(x => x.UnitType == FabricationDimensionUnitType.ANGLE && x.Name.ToUpper().Contains("ANGLE"));
+            FabricationDimensionDefinition AngleDim = Dims.FirstOrDefault(x => x.UnitType == FabricationDimensionUnitType.Angular && x.Name.ToUpper().Contains("ANGLE"));
             if (AngleDim != null)
             {
                 double Angle = Part.GetDimensionValue(AngleDim).RadiansToDegrees();

@@ -55,7 +55,7 @@ namespace WELVANOR
             {
                 DimDef = NewDimDef;
                 DimIndex = NewDimIndex;
-                if (DimDef.UnitType == FabricationDimensionUnitType.Angle)
+                if (DimDef.UnitType == FabricationDimensionUnitType.Angular)
                 {
                     UnitFormat = SpecTypeId.Angle;
                 }

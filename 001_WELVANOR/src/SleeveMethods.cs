@@ -65,7 +65,7 @@ namespace WELVANOR
                     OpeningPart.SetDimensionValue(WidthDimension, Width);
                 }
 
-                FabricationDimensionDefinition HeightDimension = OpDimensions.FirstOrDefault(x => x.Type == FabricationDimensionType.Height);
+                FabricationDimensionDefinition HeightDimension = OpDimensions.FirstOrDefault(x => x.Type == FabricationDimensionType.Depth);
                 if (HeightDimension != null)
                 {
                     OpeningPart.SetDimensionValue(HeightDimension, Height);

@@ -2264,11 +2264,11 @@ namespace WELVANOR
             // loaded definitions.
             Guid GUID = VMParameter.GenerateGUIDWithInt(NewWELVANORCustomData.ID);
 
-            // Text is the default storage type. Only kDouble maps to Number and only kInteger maps
+            // Text is the default storage type. Only Real maps to Number and only Integer maps
             // to Integer, so every other custom-data type is stored as text.
             ForgeTypeId ForgeTypeId = SpecTypeId.String.Text;
-            if (NewWELVANORCustomData.GetDataType() == FabricationCustomDataType.kDouble) { ForgeTypeId = SpecTypeId.Number; }
-            if (NewWELVANORCustomData.GetDataType() == FabricationCustomDataType.kInteger) { ForgeTypeId = SpecTypeId.Int.Integer; }
+            if (NewWELVANORCustomData.GetDataType() == FabricationCustomDataType.Real) { ForgeTypeId = SpecTypeId.Number; }
+            if (NewWELVANORCustomData.GetDataType() == FabricationCustomDataType.Integer) { ForgeTypeId = SpecTypeId.Int.Integer; }
 
             // The name is the custom-data prefix followed by the definition's ToString.
             // CleanCustomDataParameters strips the prefix and compares the rest with GetName, so
@@ -3066,7 +3066,7 @@ namespace WELVANOR
 
                 // Angles are formatted as angles. Other dimensions use pipe-size formatting for
                 // piping parts and duct-size formatting for every other domain.
-                if (UnitType == FabricationDimensionUnitType.kAngle)
+                if (UnitType == FabricationDimensionUnitType.Angular)
                 {
                     string AngleString = UnitFormatUtils.Format(VMREVIT.Document.GetUnits(), SpecTypeId.Angle, DimensionValue, true, new FormatValueOptions());
 
@@ -3096,12 +3096,12 @@ namespace WELVANOR
         {
             IList<FabricationDimensionDefinition> FabricationDimensionDefinitions = Part.GetDimensions();
 
-            // Extensions are taken in the order the part lists its dimensions. Only numeric
+            // Extensions are taken in the order the part lists its dimensions. Only fixed linear
             // dimensions with "EXTENSION" in their name qualify.
             List<FabricationDimensionDefinition> List = FabricationDimensionDefinitions
                 .Where(x => x.Name.ToUpper().Contains("EXTENSION") &&
-                x.Type == FabricationDimensionType.kNumeric &&
-                x.UnitType == FabricationDimensionUnitType.kNumber)
+                x.Type == FabricationDimensionType.Fixed &&
+                x.UnitType == FabricationDimensionUnitType.Linear)
                 .ToList();
 
             for (int i = 0; i < List.Count(); i++)
@@ -3146,8 +3146,8 @@ namespace WELVANOR
             // radius is derived from the center radius.
             FabricationDimensionDefinition InnerRad = FabricationDimensionDefinitions
                 .FirstOrDefault(x => x.Name.ToUpper() == "INNER RADIUS" &&
-                x.Type == FabricationDimensionType.kNumeric &&
-                x.UnitType == FabricationDimensionUnitType.kNumber);
+                x.Type == FabricationDimensionType.Fixed &&
+                x.UnitType == FabricationDimensionUnitType.Linear);
 
             if (InnerRad != null)
             {
@@ -3162,8 +3162,8 @@ namespace WELVANOR
 
             FabricationDimensionDefinition CenterRad = FabricationDimensionDefinitions
                 .FirstOrDefault(x => x.Name.ToUpper() == "CENTER RADIUS" &&
-                x.Type == FabricationDimensionType.kNumeric &&
-                x.UnitType == FabricationDimensionUnitType.kNumber);
+                x.Type == FabricationDimensionType.Fixed &&
+                x.UnitType == FabricationDimensionUnitType.Linear);
 
             if (CenterRad != null)
             {
@@ -3190,8 +3190,8 @@ namespace WELVANOR
             // radius is derived from the inner radius.
             FabricationDimensionDefinition CenterRad = FabricationDimensionDefinitions
                 .FirstOrDefault(x => x.Name.ToUpper() == "CENTER RADIUS" &&
-                x.Type == FabricationDimensionType.kNumeric &&
-                x.UnitType == FabricationDimensionUnitType.kNumber);
+                x.Type == FabricationDimensionType.Fixed &&
+                x.UnitType == FabricationDimensionUnitType.Linear);
 
             if (CenterRad != null)
             {
@@ -3206,8 +3206,8 @@ namespace WELVANOR
 
             FabricationDimensionDefinition InnerRad = FabricationDimensionDefinitions
                 .FirstOrDefault(x => x.Name.ToUpper() == "INNER RADIUS" &&
-                x.Type == FabricationDimensionType.kNumeric &&
-                x.UnitType == FabricationDimensionUnitType.kNumber);
+                x.Type == FabricationDimensionType.Fixed &&
+                x.UnitType == FabricationDimensionUnitType.Linear);
 
             if (InnerRad != null)
             {
@@ -3235,8 +3235,8 @@ namespace WELVANOR
 
             IList<FabricationDimensionDefinition> FabricationDimensionDefinitions = Part.GetDimensions();
 
-            // The first dimension of type kLength is the one used.
-            FabricationDimensionDefinition LengthDimension = FabricationDimensionDefinitions.FirstOrDefault(x => x.Type == FabricationDimensionType.kLength);
+            // The first dimension of type Length is the one used.
+            FabricationDimensionDefinition LengthDimension = FabricationDimensionDefinitions.FirstOrDefault(x => x.Type == FabricationDimensionType.Length);
 
             if (LengthDimension == null) { return; }
 

@@ -438,7 +438,7 @@ namespace WELVANOR.Tests
             }
             if (angleDimension is double degrees)
             {
-                var dim = new FabricationDimensionDefinition { Name = "Angle", UnitType = FabricationDimensionUnitType.Angle };
+                var dim = new FabricationDimensionDefinition { Name = "Angle", UnitType = FabricationDimensionUnitType.Angular };
                 part.Dimensions.Add(dim);
                 part.SetDimensionValue(dim, degrees * Math.PI / 180);
             }

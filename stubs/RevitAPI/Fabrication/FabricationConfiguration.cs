@@ -4,8 +4,8 @@ using Autodesk.Revit.DB.Fabrication;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FabricationDimensionType { Fixed, Length, Width, Depth, Height, Diameter, Offset, kNumeric, kLength = Length }
-    public enum FabricationDimensionUnitType { Length, Angle, kNumber, ANGLE = Angle, kAngle = Angle }
+    public enum FabricationDimensionType { Fixed, Length, Width, Depth, Diameter, Offset }
+    public enum FabricationDimensionUnitType { Linear, Angular }
 
     public class FabricationConfiguration
     {
@@ -142,8 +142,7 @@ namespace Autodesk.Revit.DB.Fabrication
         FBR_CONFIG_SEGMENT_LENGTH = BuiltInParameter.FBR_CONFIG_SEGMENT_LENGTH,
         FBR_PART_ALIAS_PARAM = BuiltInParameter.FBR_PART_ALIAS_PARAM
     }
-    // String, kDouble and kInteger are the other names the add-in uses for the same three kinds.
-    public enum FabricationCustomDataType { Text, Integer, Real, String = Text, kInteger = Integer, kDouble = Real }
+    public enum FabricationCustomDataType { Text, Integer, Real }
 
     public class FabricationAncillaryUsage
     {
