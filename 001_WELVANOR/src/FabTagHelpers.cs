@@ -519,7 +519,8 @@ namespace WELVANOR
             double angle2 = vectorToClosestPoint.AngleOnPlaneTo(straight1Con.CoordinateSystem.BasisY, straight1Con.CoordinateSystem.BasisZ);
 
             // AngleOnPlaneTo returns values in [0, 2pi), so a near-zero angle can come back as
-            // about 2pi. These checks fold it back to 0 so the comparison below is fair.
+            // about 2pi. These checks fold it back to 0; the |cos| comparison below gives the
+            // same result either way.
             if (Math.Abs(angle - (2.0 * Math.PI)) < 0.01)
             {
                 angle = 0.0;

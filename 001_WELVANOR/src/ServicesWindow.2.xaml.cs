@@ -316,6 +316,9 @@ namespace WELVANOR
                 }
                 Grid.Items.Refresh();
             }
+            // Gives each of the service's custom lists one spec per definition, so the pairing
+            // by index below finds a spec for every definition.
+            DB.SyncCustomTagDefinitions(SelectedService);
             Fill(RectDuctworkCustomTags, SelectedService.RectDuctworkCustomTagSpecs, RectDuctworkCustomTagsDataGrid);
             Fill(RectPipeworkCustomTags, SelectedService.RectPipeworkCustomTagSpecs, RectPipeworkCustomTagsDataGrid);
             Fill(RectElectricalCustomTags, SelectedService.RectElectricalCustomTagSpecs, RectElectricalCustomTagsDataGrid);
@@ -365,6 +368,9 @@ namespace WELVANOR
         private void GraphicSpecsBox_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             new GraphicsWindow(DB, SelectedService);
+            // The dialog has closed here; the spec raises no change notice, so the swatch reads
+            // its colour again.
+            BindingOperations.GetBindingExpression(GraphicSpecsBox, ColorPicker.ColorStringProperty)?.UpdateTarget();
         }
 
         /// <summary>

@@ -135,6 +135,14 @@ namespace WELVANOR
         public string IncludeInsulation { get; set; } = "TRUE";
         public string Data { get; set; } = "";
 
+        /// <summary>
+        /// Lets the custom opening grids add a row, as WELVANORHangerSpec's does for the hanger
+        /// grids. The row's list gives its shape; its orientation stays HORIZONTAL until chosen.
+        /// </summary>
+        public WELVANOROpeningSpec()
+        {
+        }
+
         public WELVANOROpeningSpec(string NewOrientation)
         {
             this.Orientation = NewOrientation;
