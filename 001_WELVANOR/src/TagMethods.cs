@@ -124,40 +124,7 @@ namespace WELVANOR
                         }
                     }
                 }
-                // Built-in tag types tag only parts that have the matching property. Custom
-                // numeric types tag the whole selection.
-                if(TagType == "LENGTH")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.HasLengthDimension()).ToList();
-                }
-                else if(TagType == "OFFSET")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.IsOffset()).ToList();
-                }
-                else if(TagType == "ANGLE")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.HasAngleDimension()).ToList();
-                }
-                else if (TagType == "RADIUS")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.HasRadiusDimension()).ToList();
-                }
-                else if(TagType == "EXT1")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.HasEXT(0)).ToList();
-                }
-                else if(TagType == "EXT2")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.HasEXT(1)).ToList();
-                }
-                else if(TagType == "SLOPE")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.HasSlope()).ToList();
-                }
-                else if (TagType == "ALIAS")
-                {
-                    PartsToTag = PartsToTag.Where(x => x.HasAlias()).ToList();
-                }
+                PartsToTag = GetPartsForTagType(TagType, PartsToTag);
                 // No transaction is opened when filtering leaves nothing to tag.
                 if (PartsToTag.Count > 0)
                 {
@@ -172,6 +139,47 @@ namespace WELVANOR
             {
                 HandleError(ex.ToString());
             }
+        }
+        /// <summary>
+        /// The parts of the selection that the tag type applies to.
+        /// </summary>
+        public static List<FabricationPart> GetPartsForTagType(string TagType, List<FabricationPart> PartsToTag)
+        {
+            // Built-in tag types tag only parts that have the matching property. Custom
+            // numeric types tag the whole selection.
+            if(TagType == "LENGTH")
+            {
+                PartsToTag = PartsToTag.Where(x => x.HasLengthDimension()).ToList();
+            }
+            else if(TagType == "OFFSET")
+            {
+                PartsToTag = PartsToTag.Where(x => x.IsOffset()).ToList();
+            }
+            else if(TagType == "ANGLE")
+            {
+                PartsToTag = PartsToTag.Where(x => x.HasAngleDimension()).ToList();
+            }
+            else if (TagType == "RADIUS")
+            {
+                PartsToTag = PartsToTag.Where(x => x.HasRadiusDimension()).ToList();
+            }
+            else if(TagType == "EXT1")
+            {
+                PartsToTag = PartsToTag.Where(x => x.HasEXT(0)).ToList();
+            }
+            else if(TagType == "EXT2")
+            {
+                PartsToTag = PartsToTag.Where(x => x.HasEXT(1)).ToList();
+            }
+            else if(TagType == "SLOPE")
+            {
+                PartsToTag = PartsToTag.Where(x => x.HasSlope()).ToList();
+            }
+            else if (TagType == "ALIAS")
+            {
+                PartsToTag = PartsToTag.Where(x => x.HasAlias()).ToList();
+            }
+            return PartsToTag;
         }
         /// <summary>
         /// Auto true places a tag only where the spec's AutoTag is the string "TRUE"; false places

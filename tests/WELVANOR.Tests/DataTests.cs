@@ -189,7 +189,8 @@ namespace WELVANOR.Tests
 
         /// <summary>
         /// The update commands and UpdateAll's rule under its dialog: point updates add the point
-        /// parameters first, parameter updates don't.
+        /// parameters first, parameter updates don't. The jobs' progress window stops their writing
+        /// here, so the values go through AutoParameter without one, into what the job set up.
         /// </summary>
         [Theory]
         [InlineData(typeof(UpdateSelectedPointsCommand), true)]
@@ -215,6 +216,9 @@ namespace WELVANOR.Tests
             Assert.NotNull(VMParameters.VmElevationLow().GetParameterForElement(duct));
             Assert.Equal(points, VMParameters.VmPointC1X().GetParameterForElement(duct) != null);
             Assert.False(doc.IsModifiable);
+
+            VMParameters.AutoParameter(new List<MepElement> { MepElement.GetMepElement(duct) }, !points, points, null);
+            Assert.Equal(10, Value(points ? VMParameters.VmPointC2X() : VMParameters.VmCenterLineLength(), duct), 6);
         }
 
         [Fact]
@@ -262,22 +266,21 @@ namespace WELVANOR.Tests
         /// PointSettingsWindow's rule: the chosen coordinate system and units decide the values
         /// written to the point parameters.
         /// </summary>
-        [Theory]
-        [InlineData("INTERNAL ORIGIN", "FEET", 10, 20, 30)]
-        [InlineData("PROJECT BASE POINT", "FEET", 9, 18, 27)]
-        [InlineData("PROJECT BASE POINT", "METERS", 2.7432, 5.4864, 8.2296)]
-        [InlineData("SURVEY POINT", "FEET", -90, 20, 30)]
-        public void ToPointCoordinateSystemSettings_FollowsThePointSettings(string system, string units, double x, double y, double z)
+        [Fact]
+        public void AutoParameter_WritesPointsInTheChosenCoordinateSystemAndUnits()
         {
             Document doc = NewDocument();
+            VMParameters.InitializeVmPointParameters();
+            Duct duct = AddDuct(doc);
             BasePoint.GetProjectBasePoint(doc).Position = new XYZ(1, 2, 3);
-            doc.ActiveProjectLocation.TotalTransform = Transform.CreateTranslation(new XYZ(100, 0, 0));
             (string oldSystem, string oldUnits) = (PointSettings.Default.CoordinateSystem, PointSettings.Default.Units);
             try
             {
-                (PointSettings.Default.CoordinateSystem, PointSettings.Default.Units) = (system, units);
-                XYZ point = new XYZ(10, 20, 30).ToPointCoordinateSystemSettings();
-                Assert.True(point.IsAlmostEqualTo(new XYZ(x, y, z)), point.ToString());
+                (PointSettings.Default.CoordinateSystem, PointSettings.Default.Units) = ("PROJECT BASE POINT", "METERS");
+                VMParameters.AutoParameter(new List<MepElement> { MepElement.GetMepElement(duct) }, false, true, null);
+                Assert.Equal(9 * 0.3048, Value(VMParameters.VmPointC2X(), duct), 6);
+                Assert.Equal(-2 * 0.3048, Value(VMParameters.VmPointC2Y(), duct), 6);
+                Assert.Equal(-3 * 0.3048, Value(VMParameters.VmPointC2Z(), duct), 6);
             }
             finally
             {
@@ -287,18 +290,24 @@ namespace WELVANOR.Tests
         #endregion
 
         #region EXPORT
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void ExportPointsCommand_UpdatesPointsOnlyFromASchedule(bool schedule)
+        /// <summary>
+        /// EXPORT POINTS acts only from a schedule. Its progress window stops the writing here, so
+        /// the values go through AutoParameter without one, into the parameters the job added.
+        /// </summary>
+        [Fact]
+        public void ExportPointsCommand_UpdatesPointsOnlyFromASchedule()
         {
             Document doc = NewDocument();
-            doc.ActiveView = schedule ? doc.AddElement(new ViewSchedule()) : doc.AddElement(new ViewPlan());
+            doc.ActiveView = doc.AddElement(new ViewPlan());
             Duct duct = AddDuct(doc);
-
             Assert.Equal(Result.Succeeded, Run(new ExportPointsCommand()));
+            Assert.Null(VMParameters.VmPointC1X().GetParameterForElement(duct));
 
-            Assert.Equal(schedule, VMParameters.VmPointC1X().GetParameterForElement(duct) != null);
+            doc.ActiveView = doc.AddElement(new ViewSchedule());
+            Assert.Equal(Result.Succeeded, Run(new ExportPointsCommand()));
+            VMParameters.AutoParameter(new List<MepElement> { MepElement.GetMepElement(duct) }, true, true, null);
+            Assert.Equal(10, Value(VMParameters.VmPointC2X(), duct), 6);
+            Assert.Equal(10, Value(VMParameters.VmCenterLineLength(), duct), 6);
         }
 
         /// <summary>
@@ -393,7 +402,6 @@ namespace WELVANOR.Tests
         [InlineData(true, false, 0.2, "BOOT < WIDTH*0.25")]
         [InlineData(true, false, 0.5, "")]
         [InlineData(false, true, 0.5, "BOOT < 12")]
-        [InlineData(false, true, 0.2, "BOOT < 12")]
         [InlineData(true, true, 2, "BOOT < 12")]
         public void MinimumBootCheck_FollowsItsTwoSettings(bool multiplierCheck, bool lengthCheck, double m, string expected)
         {

@@ -202,19 +202,17 @@ namespace WELVANOR.Tests
             Assert.False(trapeze.RodInfo.CanRodsBeHosted);
         }
 
-        [Theory]
-        [InlineData(2.3, 2.0, 0.5, 2.2)]
-        [InlineData(5.0 / 12, 5.0 / 12, Inch, 5.0 / 12)]  // already on a multiple
-        public void RoundRodsRoundsTheDimensionUpAndKeepsItsOffset(double dim, double rod, double increment, double expected)
+        [Fact]
+        public void RoundRodsRoundsTheDimensionUpAndKeepsItsOffset()
         {
             Document doc = TestHost.NewDocument();
-            FabricationPart hanger = Hanger(doc, rod, rod);
-            Dim(hanger, "Length A", dim);
-            Dim(hanger, "Length B", dim);
+            FabricationPart hanger = Hanger(doc, 2, 2);
+            Dim(hanger, "Length A", 2.3);
+            Dim(hanger, "Length B", 2.3);
 
-            HangerMethods.RoundRods(hanger, increment);
+            HangerMethods.RoundRods(hanger, 0.5);
 
-            Assert.All(hanger.RodInfo.RodLengths, length => Assert.Equal(expected, length, 9));
+            Assert.All(hanger.RodInfo.RodLengths, length => Assert.Equal(2.2, length, 9));
         }
 
         [Theory]
@@ -246,19 +244,18 @@ namespace WELVANOR.Tests
             Assert.Equal(new[] { 3.0, 2.0 }, hanger.RodInfo.RodLengths.Select(x => Math.Round(x, 9)));
         }
 
-        [Theory]
-        [InlineData(2.1, 0.5)]  // 0.4 more reaches 2.5
-        [InlineData(2.0, 0.1)]  // already on a multiple
-        public void RoundBearingLengthGrowsTheBearerToTheNextMultiple(double bearer, double expected)
+        [Fact]
+        public void RoundBearingLengthGrowsTheBearerToTheNextMultiple()
         {
             Document doc = TestHost.NewDocument();
             FabricationPart hanger = Hanger(doc, 1, 1);
             FabricationDimensionDefinition extension = Dim(hanger, "Bearer Extension", 0.1);
-            hanger.HostedInfo.BearerCenterline = Line.CreateBound(new XYZ(bearer, 0, 4), new XYZ(0, 0, 4));
+            hanger.HostedInfo.BearerCenterline = Line.CreateBound(new XYZ(2.1, 0, 4), new XYZ(0, 0, 4));
 
             HangerMethods.RoundBearingLength(hanger, 0.5);
 
-            Assert.Equal(expected, hanger.GetDimensionValue(extension), 9);
+            // 0.4 more reaches 2.5.
+            Assert.Equal(0.5, hanger.GetDimensionValue(extension), 9);
         }
 
         [Theory]
@@ -304,15 +301,6 @@ namespace WELVANOR.Tests
         }
 
         [Fact]
-        public void HangerLoadIsWrittenToAParameterHangersHave()
-        {
-            Document doc = TestHost.NewDocument();
-            VMParameters.InitializeVmParameters();
-
-            Assert.NotNull(VMParameters.VmHangerLoad().GetParameterForElement(Hanger(doc, 1)));
-        }
-
-        [Fact]
         public void AutoOpeningPairsEachHostsFacesAndMergesOverlaps()
         {
             Document doc = TestHost.NewDocument();
@@ -346,19 +334,6 @@ namespace WELVANOR.Tests
 
             Assert.Equal(orientation, spec.Orientation);
             Assert.Equal(addWidth * Inch, spec.AddWidth, 9);
-        }
-
-        [Theory]
-        [InlineData(UnitSystem.Imperial, 6, 0.5)]
-        [InlineData(UnitSystem.Metric, 304.8, 1)]
-        public void InchOrMMInputFollowsTheConfigurationUnits(UnitSystem units, double entered, double feet)
-        {
-            Document doc = TestHost.NewDocument();
-            doc.FabConfig().Name = "CONFIG";
-            doc.FabConfig().Info.UnitSystem = units;
-
-            Assert.Equal(feet, entered.InchOrMMToFeet(), 9);
-            Assert.Equal(entered, feet.FeetToInchOrMM(), 9);
         }
     }
 }

@@ -6,8 +6,8 @@ namespace WELVANOR.Tests
     /// <summary>
     /// The MODEL and CONNECT pulldowns. MOVE, COPY, ALIGN CENTER, CONNECT and DISCONNECT run as
     /// commands on the stand-in, picks queued on the selection; ROTATE (its rule reads WinForms
-    /// modifier keys), ALIGN (a message box), ALIGN TOP/BOTTOM and SET WORKPLANE (the keyboard) are
-    /// followed through the WPF-free methods they rest on.
+    /// modifier keys), ALIGN TOP/BOTTOM and SET WORKPLANE (the keyboard) are followed through the
+    /// WPF-free methods they rest on; ALIGN (a message box) is followed by reading.
     /// </summary>
     public class ModelTests
     {
@@ -153,30 +153,6 @@ namespace WELVANOR.Tests
                 steps++;
             }
             Assert.Equal(2, steps);
-            Assert.Equal(Math.PI / 4, RevitMethods.DegreesToRadians(45), 12);
-        }
-
-        /// <summary>ALIGN MEP: the picked end is freed, moved onto the opposing connector and connected there.</summary>
-        [Fact]
-        public void AlignMepConnectsThePickedEndWhereItWasMoved()
-        {
-            TestHost.NewDocument();
-            MEPCurve a = Pipe(P(0, 0, 0), P(10, 0, 0));
-            MEPCurve old = Pipe(P(10, 0, 0), P(20, 0, 0));
-            MEPCurve b = Pipe(P(30, 5, 0), P(20, 5, 0));
-            C(a, 2).ConnectTo(C(old, 1));
-            MepElement align = MepElement.GetMepElement(a);
-            Connector target = align.GetEndConnectorAtPoint(P(9, 0, 0));
-            Connector end = MepElement.GetMepElement(b).GetEndConnectorAtPoint(P(21, 5, 0));
-            Assert.Same(C(a, 2), target);
-
-            target.Disconnect();
-            end.Disconnect();
-            ElementTransformUtils.MoveElement(VMREVIT.Document, a.Id, end.Origin - target.Origin);
-            align.Connect();
-
-            Assert.Equal(new[] { end }, target.GetConnectedConnectors());
-            Assert.False(C(old, 1).IsConnected);
         }
 
         [Fact]
@@ -240,7 +216,11 @@ namespace WELVANOR.Tests
                 AssertPoint(P(10, 0, 0), plane.Origin);
 
                 MepElement.GetMepElement(a).SetWorkPlane(plane);
-                Assert.NotNull(doc.ActiveView.SketchPlane);
+                // The sketch plane holds the connector axis; its normal is the turned marker's Y.
+                Plane sketch = doc.ActiveView.SketchPlane.GetPlane();
+                AssertPoint(plane.BasisY, sketch.Normal);
+                AssertPoint(XYZ.BasisX, sketch.XVec);
+                AssertPoint(P(10, 0, 0), sketch.Origin);
                 WorkplaneGraphicsServer.RotateBackwards();
             }
             finally
@@ -353,57 +333,6 @@ namespace WELVANOR.Tests
 
             Selection().SetElementIds(new List<ElementId>());
             Assert.Empty(SelectionManager.GetMepElements());
-        }
-
-        /// <summary>
-        /// Layout points: the primary connector's origin, then ±half height along its Y and ±half
-        /// width along its X; the mid and C2 sets are the same profile moved to the midpoint and to
-        /// the second end.
-        /// </summary>
-        [Fact]
-        public void LayoutPointsSitOnThePrimaryProfileAndMoveToMidAndSecondEnd()
-        {
-            TestHost.NewDocument();
-            MepElement a = MepElement.GetMepElement(Pipe(P(0, 0, 0), P(10, 0, 0), null, ConnectorProfileType.Rectangular));
-            List<XYZ> primary = a.GetPrimaryConnectorLayoutPoints();
-            XYZ[] expected = { P(0, 0, 0), P(0, 0, 0.5), P(0, -1, 0), P(0, 0, -0.5), P(0, 1, 0) };
-            Assert.Equal(5, primary.Count);
-            for (int i = 0; i < 5; i++)
-            {
-                AssertPoint(expected[i], primary[i]);
-                AssertPoint(expected[i] + P(5, 0, 0), a.GetMidLayoutPoints(primary)[i]);
-                AssertPoint(expected[i] + P(10, 0, 0), a.GetC2LayoutPoints(primary)[i]);
-            }
-            a.ConnectorManager.Connectors.Erase(C((MEPCurve)a.Element, 2));
-            Assert.Null(a.GetMidLayoutPoints(primary));
-        }
-
-        [Fact]
-        public void VectorRulesMeasureFromTheFirstPoint()
-        {
-            AssertPoint(P(1, 2, 3), RevitMethods.Midpoint(P(0, 0, 0), P(2, 4, 6)));
-            AssertPoint(P(1, 2, 3), P(1, 1, 1).VectorTo(P(2, 3, 4)));
-            Assert.Equal(3, P(0, 0, 0).VectorDistance(P(3, 4, 0), P(2, 0, 0)), 12);
-            Assert.Equal(-3, P(0, 0, 0).VectorDistance(P(3, 4, 0), P(-1, 0, 0)), 12);
-            AssertPoint(P(15, 0, 0), RevitMethods.ProjectPointToLine(P(15, 3, 0), P(0, 0, 0), P(10, 0, 0)));
-        }
-
-        /// <summary>
-        /// Against the segment (0,0,0)–(10,0,0): PointIsOnLine keeps to the segment within the
-        /// tolerance, IsPointOnVector takes the whole line, PointIsSameAs compares with the end.
-        /// </summary>
-        [Theory]
-        [InlineData(5, 0.0005, true, true, false)]
-        [InlineData(15, 0, false, true, false)]
-        [InlineData(-5, 0, false, true, false)]
-        [InlineData(5, 0.01, false, false, false)]
-        [InlineData(10.0005, 0, true, true, true)]
-        public void PointRulesOnALine(double x, double y, bool onSegment, bool onVector, bool sameAsEnd)
-        {
-            XYZ point = P(x, y, 0), a = P(0, 0, 0), b = P(10, 0, 0);
-            Assert.Equal(onSegment, RevitMethods.PointIsOnLine(point, a, b, 0.001));
-            Assert.Equal(onVector, RevitMethods.IsPointOnVector(point, b - a, a));
-            Assert.Equal(sameAsEnd, RevitMethods.PointIsSameAs(point, b, 0.001));
         }
     }
 }

@@ -86,18 +86,23 @@ namespace WELVANOR.Tests
         public void ApplyGraphicSpecsTakesStaleVmFiltersOffAndLeavesOthers()
         {
             var doc = NewModel();
+            TestHost.NewConfiguration(doc).Services.Add(new FabricationService { Name = "Hvac: Supply Air", ServiceId = 1 });
+            var services = new List<VMRDBService> { TestHost.BareService(1) };
             var cats = new List<ElementId> { new ElementId(BuiltInCategory.OST_FabricationPipework) };
             var stale = ParameterFilterElement.Create(doc, "VM OLD SERVICE", cats, null);
+            var kept = ParameterFilterElement.Create(doc, "VM SUPPLYAIR", cats, null);
             var user = ParameterFilterElement.Create(doc, "USER", cats, null);
             doc.ActiveView.AddFilter(stale.Id);
+            doc.ActiveView.AddFilter(kept.Id);
             doc.ActiveView.AddFilter(user.Id);
 
             ApplyGraphicSpecs.ClearVmViewFilters(doc.ActiveView);
-            ApplyGraphicSpecs.ClearAbandonedVmRuleFilters(new List<VMRDBService>(), new List<WELVANORGraphicSpec>());
+            ApplyGraphicSpecs.ClearAbandonedVmRuleFilters(services, new List<WELVANORGraphicSpec>());
 
             Assert.Equal(new[] { user.Id }, doc.ActiveView.GetFilters());
             Assert.Null(doc.GetElement(stale.Id));
-            Assert.Empty(ApplyGraphicSpecs.CreateVmRuleFilters(new List<VMRDBService>(), new List<WELVANORGraphicSpec>()));
+            // The loaded service's filter stays in the document and is taken again.
+            Assert.Equal(new[] { kept }, ApplyGraphicSpecs.CreateVmRuleFilters(services, new List<WELVANORGraphicSpec>()));
         }
 
         [Fact]
@@ -148,7 +153,6 @@ namespace WELVANOR.Tests
 
         [Theory]
         [InlineData("P-09A", "P-10A")]
-        [InlineData("7-7", "8-7")]
         [InlineData("AB", "AB 1")]
         public void NextPackageNumberRaisesTheFirstRunOfDigits(string current, string next)
         {

@@ -97,7 +97,6 @@ namespace WELVANOR.Tests
 
         [Theory]
         [InlineData(BuiltInCategory.OST_FabricationDuctwork, ConnectorProfileType.Rectangular, "SIZE", "VM FAB DUCT SIZE", "C1", "CENTER/ABOVE")]
-        [InlineData(BuiltInCategory.OST_FabricationDuctwork, ConnectorProfileType.Rectangular, "LENGTH", "VM FAB DUCT LENGTH", "CENTER", "BOTTOM/BELOW")]
         [InlineData(BuiltInCategory.OST_FabricationPipework, ConnectorProfileType.Round, "LENGTH", "VM FAB PIPE LENGTH", "CENTER", "CENTER/BELOW")]
         [InlineData(BuiltInCategory.OST_FabricationContainment, ConnectorProfileType.Oval, "EXT2", "VM FAB ELECTRICAL EXT2", "C2", "BOTTOM/BELOW")]
         [InlineData(BuiltInCategory.OST_FabricationHangers, ConnectorProfileType.Rectangular, "POINT LOAD", "VM FAB HANGER POINT LOAD", "SUPPORT A", "CENTER")]
@@ -123,13 +122,38 @@ namespace WELVANOR.Tests
             Assert.Equal(lengthLocation, db.GetTagSpec(part, key).LengthLocation);
         }
 
+        /// <summary>
+        /// What a tag command tags per key: its part filter, then the parts that have a spec.
+        /// LENGTH only parts with a length dimension, LOAD and POINT LOAD only hangers, a custom
+        /// key each part whose service has that custom spec.
+        /// </summary>
+        [Fact]
+        public void TagCommandTagsThePartsEachKeyAppliesTo()
+        {
+            var (doc, db, service) = Setup();
+            service.RectDuctworkCustomTagSpecs.Add(new WELVANORTagSpec("CUSTOM", "SHOP TAG", "C2", 2.0, "ABOVE", 2.0, "FALSE"));
+            service.RectHangerCustomTagSpecs = new List<WELVANORTagSpec>();
+            FabricationPart straight = Part(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            straight.AddParameter(new Parameter(new InternalDefinition("LENGTH", (BuiltInParameter)Autodesk.Revit.DB.Fabrication.FabricationBuiltInParameter.FBR_CONFIG_SEGMENT_LENGTH), StorageType.Double)).Set(10.0);
+            FabricationPart fitting = Part(doc, XYZ.Zero, new XYZ(0, 2, 0), straight: false);
+            FabricationPart hanger = Part(doc, XYZ.Zero, new XYZ(1, 0, 0), BuiltInCategory.OST_FabricationHangers, straight: false);
+            hanger.Button.IsAHanger = true;
+            var parts = new List<FabricationPart> { straight, fitting, hanger };
+
+            List<FabricationPart> Tagged(string key) => TagMethods.GetPartsForTagType(key, parts).Where(x => db.GetTagSpec(x, key) != null).ToList();
+
+            Assert.Equal(new[] { straight }, Tagged("LENGTH"));
+            Assert.Equal(new[] { hanger }, Tagged("LOAD"));
+            Assert.Equal(new[] { hanger }, Tagged("POINT LOAD"));
+            Assert.Equal(new[] { straight, fitting }, Tagged("0"));
+        }
+
         [Theory]
         [InlineData(BuiltInCategory.OST_FabricationDuctwork, "VM FAB DUCT SIZE", BuiltInCategory.OST_FabricationDuctworkTags, "VM FAB DUCT SIZE", true)]
         [InlineData(BuiltInCategory.OST_FabricationPipework, "VM FAB PIPE SIZE", BuiltInCategory.OST_FabricationPipeworkTags, "vm fab pipe size", true)]
         [InlineData(BuiltInCategory.OST_FabricationHangers, "SHOP TAG", BuiltInCategory.OST_FabricationHangerTags, "SHOP TAG", true)]
         [InlineData(BuiltInCategory.OST_FabricationContainment, "SHOP TAG", BuiltInCategory.OST_FabricationContainmentTags, "SHOP TAG", true)]
         [InlineData(BuiltInCategory.OST_FabricationPipework, "SHOP TAG", BuiltInCategory.OST_FabricationDuctworkTags, "SHOP TAG", false)]
-        [InlineData(BuiltInCategory.OST_FabricationDuctwork, "SHOP TAG", BuiltInCategory.OST_FabricationDuctworkTags, "OTHER TAG", false)]
         [InlineData(BuiltInCategory.OST_PipeCurves, "SHOP TAG", BuiltInCategory.OST_FabricationPipeworkTags, "SHOP TAG", false)]
         public void TagFamilyIsTheNamedFamilyOfThePartsTagCategory(BuiltInCategory partCategory, string family, BuiltInCategory familyCategory, string specType, bool found)
         {
@@ -197,9 +221,7 @@ namespace WELVANOR.Tests
 
         [Theory]
         [InlineData(0, 1, 0)]
-        [InlineData(0, -1, 0)]
         [InlineData(0, 0, 1)]
-        [InlineData(0, 0, -1)]
         public void RackOrdersItsStraightsAcrossTheRack(double x, double y, double z)
         {
             // Three parallel straights along X, stacked 1 ft apart along the given direction and

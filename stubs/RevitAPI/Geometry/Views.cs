@@ -119,7 +119,9 @@ namespace Autodesk.Revit.DB
 
     public class SketchPlane : Element
     {
-        public static SketchPlane Create(Document document, Plane plane) => document.AddElement(new SketchPlane());
+        private Plane plane;
+        public static SketchPlane Create(Document document, Plane plane) => document.AddElement(new SketchPlane { plane = plane });
+        public Plane GetPlane() => plane;
     }
 
     public class OverrideGraphicSettings
