@@ -151,6 +151,7 @@ namespace WELVANOR
                 // without changing how the filter is created.
                 LogicalOrFilter FD = new LogicalOrFilter(Filters);
                 FilterDef = ParameterFilterElement.Create(VMREVIT.Document, RuleFilterName, categories, FD);
+                vmFilters.Add(FilterDef);
                 FilterDefs.Add(FilterDef);
             }
             foreach (var ServiceTypeOverride in ServiceTypeOverrides)
@@ -173,6 +174,7 @@ namespace WELVANOR
                 Filters.Add(paramFilter);
                 LogicalOrFilter FD = new LogicalOrFilter(Filters);
                 FilterDef = ParameterFilterElement.Create(VMREVIT.Document, RuleFilterName, categories, FD);
+                vmFilters.Add(FilterDef);
                 FilterDefs.Add(FilterDef);
             }
             return FilterDefs;
@@ -194,10 +196,11 @@ namespace WELVANOR
                 return;
             }
             // When a view template controls the view, overrides must be set on the template. The
-            // filter check below still uses the list read from the view itself.
+            // filter check below then uses the list read from the template.
             if (View.ViewTemplateId.Value != -1)
             {
                 View = VMREVIT.Document.GetElement(View.ViewTemplateId) as View;
+                filterIds = View.GetFilters();
             }
             var collector = new FilteredElementCollector(VMREVIT.Document);
             // The first solid fill pattern found is used. If the document has none, the fill
@@ -280,6 +283,7 @@ namespace WELVANOR
             if (View.ViewTemplateId.Value != -1)
             {
                 View = VMREVIT.Document.GetElement(View.ViewTemplateId) as View;
+                filterIds = View.GetFilters();
             }
             var collector = new FilteredElementCollector(VMREVIT.Document);
             var FillPattern = collector.OfClass(typeof(FillPatternElement))
