@@ -72,7 +72,7 @@ namespace WELVANOR
                 // FabricationIndex and others by element Id, so all connectors are expected to
                 // share one owner.
                 if (con.Owner is FabricationPart)
-                    connectors = connectors.OrderBy(x => x.GetFabricationConnectorInfo().FabricationIndex).ToList();
+                    connectors = connectors.OrderBy(x => x.GetFabricationConnectorInfo()?.FabricationIndex ?? int.MaxValue).ToList();
                 else
                     connectors = connectors.OrderBy(x => x.Id).ToList();
             }
