@@ -173,6 +173,16 @@ namespace WELVANOR
                 if (OtherObject == null) { return false; }
                 return this.ID == OtherObject.ID;
             }
+
+            public override bool Equals(object? OtherObject)
+            {
+                return Equals(OtherObject as StatusBoxItem);
+            }
+
+            public override int GetHashCode()
+            {
+                return ID.GetHashCode();
+            }
         }
     }
 }
