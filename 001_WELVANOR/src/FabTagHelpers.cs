@@ -131,14 +131,14 @@ namespace WELVANOR
 
             PartBoxLength = Part.GetCenterLineLength();
 
-            // Model X and Y extents of the tag are used. They read as the tag's length and height
-            // only while the tag is axis-aligned, which holds here because no rotation has been
-            // applied yet.
+            // The tag's extents along the view's right and up directions are used. They read as the
+            // tag's length and height only while the tag is aligned with the view, which holds here
+            // because no rotation has been applied yet.
             BoundingBoxXYZ box = Tag.get_BoundingBox(View);
             if (box != null)
             {
-                TagBoxLength = box.Max.X - box.Min.X;
-                TagBoxHeight = box.Max.Y - box.Min.Y;
+                TagBoxLength = Math.Abs((box.Max - box.Min).DotProduct(View.RightDirection));
+                TagBoxHeight = Math.Abs((box.Max - box.Min).DotProduct(View.UpDirection));
             }
         }
 
@@ -620,6 +620,12 @@ namespace WELVANOR
             }
 
 
+            RackStraights.RemoveAll(x => x.FTP == null);
+            if (RackStraights.Count == 0)
+            {
+                return;
+            }
+
             // The list is reversed so that its last straight is the one nearest the picked point.
             // The stack is then anchored there and grows away from it.
             if (RackStraights.First().ProjectedOrigin.DistanceTo(Point) < RackStraights.Last().ProjectedOrigin.DistanceTo(Point))
@@ -662,8 +668,7 @@ namespace WELVANOR
                 }
             }
 
-            // This assumes every straight received a tag. A straight with no SIZE spec or tag id
-            // leaves FTP null and throws here.
+            // PlaceTags keeps only straights that received a tag, so each FTP here is set.
             foreach (RackStraight RackStrt in RackStraights)
             {
                 XYZ vectorToMove = PlacementPoint - RackStrt.FTP.Tag.TagHeadPosition;
