@@ -301,8 +301,8 @@ namespace WELVANOR
         }
 
         /// <summary>
-        /// Unlike OR, this step has no category check, only each filter's element filter, so the
-        /// category list of a filter does not limit what gets removed here.
+        /// As in OR, each filter first checks its category list and then its element filter, so
+        /// only elements in a filter's categories can be removed by it.
         /// </summary>
         private static List<ElementId> GetFilteredIDsNOT(List<ElementId> SelectedIDs, List<ParameterFilterElement> Filters)
 
@@ -322,13 +322,31 @@ namespace WELVANOR
 
             {
 
-                ElementFilter EF = Filter.GetElementFilter();
+                ICollection<ElementId> ParameterFilterElementCategories = Filter.GetCategories();
 
-                if (EF is not null && SelectedIDs.Count > 0)
+                List<ElementId> CategoryFilteredIDs = new();
+
+                if (ParameterFilterElementCategories != null && SelectedIDs.Count > 0)
 
                 {
 
-                    FilteredElementCollector collector = new FilteredElementCollector(VMREVIT.Document, SelectedIDs)
+                    ElementMulticategoryFilter elementMulticategoryFilter = new(ParameterFilterElementCategories);
+
+                    FilteredElementCollector categoryCollector = new FilteredElementCollector(VMREVIT.Document, SelectedIDs)
+
+                        .WherePasses(elementMulticategoryFilter);
+
+                    CategoryFilteredIDs = categoryCollector.ToElementIds().ToList();
+
+                }
+
+                ElementFilter EF = Filter.GetElementFilter();
+
+                if (EF is not null && CategoryFilteredIDs.Count > 0)
+
+                {
+
+                    FilteredElementCollector collector = new FilteredElementCollector(VMREVIT.Document, CategoryFilteredIDs)
 
                         .WherePasses(EF);
 
@@ -340,9 +358,9 @@ namespace WELVANOR
 
                 {
 
-                    // A filter without an element filter puts every starting element into the
-                    // removal set, so the result is empty.
-                    NewIDs = NewIDs.Union(SelectedIDs).ToList();
+                    // A filter without an element filter puts every element that passed its
+                    // category check into the removal set.
+                    NewIDs = NewIDs.Union(CategoryFilteredIDs).ToList();
 
                 }
 
