@@ -176,10 +176,9 @@ namespace WELVANOR
             }
             else
             {
-                string Name = VMREVIT.Document.FabConfig().GetService((int)VMREVIT.ItemPropertiesPalette.SelectionMonitor.SelectedService.Long.Value).Name.ToUpper();
-                // The text after the last colon is kept, skipping the colon and the one character
-                // after it. For example, "PLUMBING: HOT WATER" displays as "HOT WATER".
-                ServiceBox.SelectedText = Name.Substring(Name.LastIndexOf(":") + 2);
+                // The service's name without its group, as VMRDBService.Name gives it. For example,
+                // "PLUMBING: HOT WATER" displays as "HOT WATER".
+                ServiceBox.SelectedText = new VMRDBService((int)VMREVIT.ItemPropertiesPalette.SelectionMonitor.SelectedService.Long.Value).Name;
             }
         }
 
