@@ -361,10 +361,9 @@ namespace WELVANOR
                             if (CurrentValue != Lock)
                             {
                                 C.Disconnect();
-                                // T3Taps keeps only the taps of the last part that was changed.
-                                // The taps of earlier parts in the loop are not kept in this list,
-                                // so only that last set is coupled again here.
-                                T3Taps = V.DisconnectTaps();
+                                // T3Taps collects the taps of every part that was changed, so
+                                // all of them are coupled again after the loop.
+                                T3Taps.AddRange(V.DisconnectTaps());
                                 C.Info.IsBodyConnectorLocked = Lock;
                                 VMREVIT.Document.Regenerate();
 
@@ -421,7 +420,7 @@ namespace WELVANOR
                             if (C.Info.BodyConnectorId != SelectedC0.ID)
                             {
                                 C.Disconnect();
-                                T3Taps = V.DisconnectTaps();
+                                T3Taps.AddRange(V.DisconnectTaps());
                                 C.Info.BodyConnectorId = SelectedC0.ID;
                             }
                         }
