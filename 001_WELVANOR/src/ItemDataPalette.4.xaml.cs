@@ -141,7 +141,7 @@ namespace WELVANOR
                     // The end and its taps are detached before the change and coupled again after
                     // the final Regenerate.
                     Connector.Disconnect();
-                    Couples = item.DisconnectTaps();
+                    Couples.AddRange(item.DisconnectTaps());
                     Connector.Info.IsBodyConnectorLocked = Lock;
                     VMREVIT.Document.Regenerate();
                     if (item.IsValidObject)
@@ -192,7 +192,7 @@ namespace WELVANOR
                         // Parts that already carry this connector are skipped and stay connected.
                         if (Connector.Info.BodyConnectorId == Definition.ID) continue;
                         Connector.Disconnect();
-                        Couples = item.DisconnectTaps();
+                        Couples.AddRange(item.DisconnectTaps());
                         Connector.Info.BodyConnectorId = Definition.ID;
                     }
                     // The model is regenerated once after all the edits, and only then are the
@@ -290,7 +290,7 @@ namespace WELVANOR
                     var Connector = Connectors[2];
                     if (Connector.Info.IsBodyConnectorLocked == Lock) continue;
                     Connector.Disconnect();
-                    Couples = item.DisconnectTaps();
+                    Couples.AddRange(item.DisconnectTaps());
                     Connector.Info.IsBodyConnectorLocked = Lock;
                     VMREVIT.Document.Regenerate();
                     if (item.IsValidObject)
@@ -337,7 +337,7 @@ namespace WELVANOR
                         var Connector = Connectors[2];
                         if (Connector.Info.BodyConnectorId == Definition.ID) continue;
                         Connector.Disconnect();
-                        Couples = item.DisconnectTaps();
+                        Couples.AddRange(item.DisconnectTaps());
                         Connector.Info.BodyConnectorId = Definition.ID;
                     }
                     VMREVIT.Document.Regenerate();
@@ -432,7 +432,7 @@ namespace WELVANOR
                     var Connector = Connectors[3];
                     if (Connector.Info.IsBodyConnectorLocked == Lock) continue;
                     Connector.Disconnect();
-                    Couples = item.DisconnectTaps();
+                    Couples.AddRange(item.DisconnectTaps());
                     Connector.Info.IsBodyConnectorLocked = Lock;
                     VMREVIT.Document.Regenerate();
                     if (item.IsValidObject)
@@ -480,7 +480,7 @@ namespace WELVANOR
                         var Connector = Connectors[3];
                         if (Connector.Info.BodyConnectorId == Definition.ID) continue;
                         Connector.Disconnect();
-                        Couples = item.DisconnectTaps();
+                        Couples.AddRange(item.DisconnectTaps());
                         Connector.Info.BodyConnectorId = Definition.ID;
                     }
                     VMREVIT.Document.Regenerate();
