@@ -124,7 +124,7 @@ namespace WELVANOR
             }
         }
         /// <summary>
-        /// This mirrors the "on" branch of Toggle, including re-hooking a hidden pane, while always
+        /// This turns the pane off whether it is shown or hidden, clearing the setting, while always
         /// setting the off icon.
         /// </summary>
         public void TurnOff()
@@ -141,7 +141,9 @@ namespace WELVANOR
                 }
                 else
                 {
-                    Hook();
+                    Properties.Settings.Default.ItemPropertiesSetting = false;
+                    Properties.Settings.Default.Save();
+                    UnHook();
                 }
             }
             VMRibbon.SetButtonIcon("PROPERTIES", "PROPERTIESOFF.PNG");
