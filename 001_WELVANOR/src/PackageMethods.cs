@@ -453,6 +453,11 @@ namespace WELVANOR
 
                 PartToFindElement = VMREVIT.Document.GetElement(EndReference.ElementId);
                 PartToFind = SystemPart.FromElement(PartToFindElement);
+                if (PartToFind == null)
+                {
+                    new MessageBox(VMREVIT.ProductName, VMREVIT.ProductName, "INVALID SELECTION", true);
+                    return;
+                }
 
                 StartingElement = VMREVIT.Document.GetElement(Reference.ElementId);
                 StartingPart = SystemPart.FromElement(StartingElement);
