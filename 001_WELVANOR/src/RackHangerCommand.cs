@@ -274,12 +274,13 @@ namespace WELVANOR
 
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // A failure rolls back everything placed by this command. The result is still
-                    // Succeeded, and no error is shown.
+                    // A failure rolls back everything placed by this command. The result is
+                    // Failed, and the error is passed back to the host.
                     tx.Abort();
-                    return Result.Succeeded;
+                    message = ex.Message;
+                    return Result.Failed;
                 }
                 tx.Commit();
             }
