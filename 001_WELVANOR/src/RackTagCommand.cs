@@ -66,12 +66,12 @@ namespace WELVANOR
                     T.Commit();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                message = ex.Message;
+                return Autodesk.Revit.UI.Result.Failed;
             }
-            // Every exception is swallowed here, so the command returns Succeeded even when
-            // tagging fails.
+            // Exceptions are reported as Failed above, so reaching here means tagging completed.
             return Autodesk.Revit.UI.Result.Succeeded;
         }
     }
