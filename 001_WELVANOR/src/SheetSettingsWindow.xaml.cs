@@ -332,12 +332,12 @@ namespace WELVANOR
         public static VDCSheetSettings Deserialize(string FilePath)
         {
             VDCSheetSettings Settings = null;
-            FileStream FS = File.Open(FilePath, FileMode.OpenOrCreate);
+            FileStream FS = null;
             DataContractSerializer DCS = new DataContractSerializer(typeof(VDCSheetSettings));
             // Any exception while reading yields null instead of propagating.
-            try { Settings = (VDCSheetSettings)DCS.ReadObject(FS); }
+            try { FS = File.Open(FilePath, FileMode.OpenOrCreate); Settings = (VDCSheetSettings)DCS.ReadObject(FS); }
             catch (Exception) { Settings = null; }
-            finally { FS.Close(); }
+            finally { if (FS != null) FS.Close(); }
             return Settings;
         }
 
