@@ -320,6 +320,7 @@ namespace WELVANOR
             // Cleanup the possible intersections.
             Intersections = RemoveDuplicateReferencesWithContext(Intersections); // Remove duplicates.
             Intersections = CleanIntersections(Intersections); // Clean for intersections within the same host.
+            Intersections = RemoveDuplicateReferencesWithContext(Intersections); // Remove repeated pairs from cleaning.
 
             // If the intersections are not even at least 2 per intersection, remove them completly.
             if (Intersections.Count % 2 != 0)
@@ -409,8 +410,8 @@ namespace WELVANOR
         /// <summary>
         /// Keeps the nearest and farthest hit for each element so a thick host with many faces
         /// becomes one entry and exit pair. Elements with a single hit are dropped. Each qualifying
-        /// element adds its pair once for every hit it has, so the later duplicate removal is not
-        /// enough on its own.
+        /// element adds its pair once for every hit it has, so the caller removes duplicates again
+        /// afterwards.
         /// </summary>
         public static List<ReferenceWithContext> CleanIntersections(List<ReferenceWithContext> ReferencesWithContext)
         {
