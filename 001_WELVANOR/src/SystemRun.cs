@@ -344,11 +344,12 @@ namespace WELVANOR
               nextHangerDistance = straight.DistanceToNewHanger(straight.HangerSpec.MaxSpacing);
               nextHangerClosestDistance = straight.GetClosestAvailableDistanceFromStart(nextHangerDistance);
             }
+            else
+              break; // If hanger is conflicting then accept loss of hanger and dont place here
           }
 
           // The next target is recomputed from whichever hanger now counts as the last one. If
-          // nothing changed, the same distance comes back and the loop doesn't end unless the span
-          // check or placement changes.
+          // nothing could be placed, the loop has already ended.
           nextHangerDistance = Math.Max(straight.DistanceToNewHanger(straight.HangerSpec.MaxSpacing),
             straight.HangerSpec.JointOffset);
           nextHangerClosestDistance = straight.GetClosestAvailableDistanceFromStart(nextHangerDistance);
@@ -556,7 +557,7 @@ namespace WELVANOR
             }
 
             var dimensions = result.GetDimensions();
-            var supportedWidthDef = dimensions.FirstOrDefault();
+            var supportedWidthDef = dimensions.FirstOrDefault(x => x.Name == "Supported Width");
             var widthAttribute = dimensions.FirstOrDefault(x => x.Name == "Supported Width");
             if (supportedWidthDef != null || widthAttribute != null)
             {
