@@ -73,8 +73,7 @@ namespace WELVANOR
                 List<FabricationPart> PartsToTag = new List<FabricationPart>();
                 WELVANORTagSpec OverrideTagSpec = null;
                 // Holding Insert at launch switches to placing one tag by hand on a single part.
-                // The filtering below then has no effect, because the list is empty or is not used
-                // again.
+                // The command then ends without the filtering and transaction below.
                 if (Keyboard.IsKeyDown(Key.Insert))
                 {
                     FabricationPart Part = GetPart("SELECT PART");
@@ -83,6 +82,7 @@ namespace WELVANOR
                         PartsToTag.Add(Part);
                         DoManualTag(DB, TagType, PartsToTag.First());
                     }
+                    return;
                 }
                 else
                 {
