@@ -2444,7 +2444,7 @@ namespace WELVANOR
             int EndConnectorCount = Connectors2.Count;
 
             // For hangers only the first end connector is reported.
-            if (IsHanger) { EndConnectorCount = 1; }
+            if (IsHanger) { EndConnectorCount = Math.Min(EndConnectorCount, 1); }
 
             for (int i = 0; i < Math.Min(EndConnectorCount, 4); i++)
             {
