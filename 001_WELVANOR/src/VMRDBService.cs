@@ -23,15 +23,15 @@ namespace WELVANOR
                 FabricationService FabService = VMREVIT.Document.FabConfig().GetService(ID);
                 string Name = FabService.Name.ToUpper();
 
-                // A name like "GROUP: SUPPLY" splits at its last colon. Name is the text from two
-                // characters after that colon, which assumes the form ": " with one space.
+                // A name like "GROUP: SUPPLY" splits at its last colon. Name is the text after that
+                // colon, skipping one space if the colon is followed by one.
                 if (Name.Contains(":"))
                 {
                     int Index = Name.LastIndexOf(":");
                     // Example: "HVAC: SUPPLY" has its colon at index 4, so Substring(6) gives
-                    // "SUPPLY". With no space after the colon, the first character of the name is
-                    // lost. A name ending in ":" throws here.
-                    return Name.Substring(Index+2);
+                    // "SUPPLY". "HVAC:SUPPLY" gives "SUPPLY", and a name ending in ":" gives "".
+                    int Start = (Index + 1 < Name.Length && Name[Index + 1] == ' ') ? Index + 2 : Index + 1;
+                    return Name.Substring(Start);
                 }
                 return Name;
             }
