@@ -633,7 +633,10 @@ namespace WELVANOR
                 PlanViewRange ViewRange = ParentView.GetViewRange();
                 // The cut plane is tied to the level above, so everything up to the next level is
                 // cut.
+                ViewRange.SetLevelId(PlanViewPlane.TopClipPlane, PlanViewRange.LevelAbove);
+                ViewRange.SetOffset(PlanViewPlane.TopClipPlane, Math.Max(ViewRange.GetOffset(PlanViewPlane.TopClipPlane), 0));
                 ViewRange.SetLevelId(PlanViewPlane.CutPlane, PlanViewRange.LevelAbove);
+                ViewRange.SetOffset(PlanViewPlane.CutPlane, 0);
                 ParentView.SetViewRange(ViewRange);
 
                 View = ParentView;
@@ -887,7 +890,10 @@ namespace WELVANOR
 
                 ViewPlan ParentView = ViewPlan.Create(VMREVIT.Document, ViewFamilyType.Id, Level.Id);
                 PlanViewRange ViewRange = ParentView.GetViewRange();
+                ViewRange.SetLevelId(PlanViewPlane.TopClipPlane, PlanViewRange.LevelAbove);
+                ViewRange.SetOffset(PlanViewPlane.TopClipPlane, Math.Max(ViewRange.GetOffset(PlanViewPlane.TopClipPlane), 0));
                 ViewRange.SetLevelId(PlanViewPlane.CutPlane, PlanViewRange.LevelAbove);
+                ViewRange.SetOffset(PlanViewPlane.CutPlane, 0);
                 ParentView.SetViewRange(ViewRange);
 
                 View = ParentView;
@@ -986,7 +992,7 @@ namespace WELVANOR
             {
                 XYZ TopLeft = Curves[3].GetEndPoint(1);
 
-                t.Origin = new XYZ(TopLeft.X, TopLeft.Y, CropDepth);
+                t.Origin = new XYZ(TopLeft.X, TopLeft.Y, TopLeft.Z + CropDepth);
                 t.BasisZ = -XYZ.BasisZ;
                 t.BasisY = -XYZ.BasisY;
                 t.BasisX = t.BasisY.CrossProduct(t.BasisZ);
@@ -1034,10 +1040,10 @@ namespace WELVANOR
             SectionBox.Min = Min;
             SectionBox.Max = Max;
 
-            // The rotation is about the box's local Y axis, applied after the base transform. For
-            // side views the local Y is world Z, so the crop box turns with the scope box in plan.
-            Transform r = Transform.CreateRotation(XYZ.BasisY, angle);
-            SectionBox.Transform = SectionBox.Transform.Multiply(r);
+            // The rotation is about the world Z axis through the box origin, applied after the base
+            // transform, so the crop box turns with the scope box in plan.
+            Transform r = Transform.CreateRotationAtPoint(XYZ.BasisZ, angle, SectionBox.Transform.Origin);
+            SectionBox.Transform = r.Multiply(SectionBox.Transform);
 
             return SectionBox;
         }
@@ -1509,9 +1515,9 @@ namespace WELVANOR
 
                         if (LC != null)
                         {
-                            // Evaluate with normalized false takes a length along the curve, so
-                            // half the length gives the midpoint.
-                            Location = LC.Curve.Evaluate(LC.Curve.Length / 2, false);
+                            // Evaluate with normalized true takes a fraction of the curve, so
+                            // 0.5 gives the midpoint.
+                            Location = LC.Curve.Evaluate(0.5, true);
                         }
                     }
                 }

@@ -73,12 +73,15 @@ namespace Autodesk.Revit.DB
         public void SaveOrientationAndLock() => IsLocked = true;
     }
 
-    public enum PlanViewPlane { CutPlane }
+    public enum PlanViewPlane { CutPlane, TopClipPlane }
 
     public class PlanViewRange
     {
+        private readonly Dictionary<PlanViewPlane, double> offsets = new Dictionary<PlanViewPlane, double>();
         public static ElementId LevelAbove { get; } = new ElementId(-4L);
         public void SetLevelId(PlanViewPlane planViewPlane, ElementId levelId) { }
+        public double GetOffset(PlanViewPlane planViewPlane) => offsets.TryGetValue(planViewPlane, out double offset) ? offset : 0;
+        public void SetOffset(PlanViewPlane planViewPlane, double offset) => offsets[planViewPlane] = offset;
     }
 
     public class ViewPlan : View
