@@ -20,8 +20,10 @@ namespace WELVANOR
                 if (CurrentName.Contains(":"))
                 {
                     int indexFirst = CurrentName.LastIndexOf(":");
-                    // Skips the colon and one following character, so "GROUP: NAME" gives "NAME".
-                    return CurrentName.Substring(indexFirst + 2);
+                    // Skips the colon and one following space, so "GROUP: NAME" and "GROUP:NAME"
+                    // give "NAME".
+                    int Start = (indexFirst + 1 < CurrentName.Length && CurrentName[indexFirst + 1] == ' ') ? indexFirst + 2 : indexFirst + 1;
+                    return CurrentName.Substring(Start);
                 }
                 else
                 {
