@@ -63,5 +63,13 @@ namespace WELVANOR {
             if(OtherObject == null) { return false; }
             return this.Name == OtherObject.Name;
         }
+
+        public override bool Equals(object OtherObject) {
+            return Equals(OtherObject as WELVANORRevitMaterial);
+        }
+
+        public override int GetHashCode() {
+            return this.Name.GetHashCode();
+        }
     }
 }
