@@ -106,6 +106,20 @@ namespace WELVANOR.Tests
         }
 
         [Fact]
+        public void ApplyGraphicSpecsMakesOneFilterForServicesOfTheSameName()
+        {
+            var doc = NewModel();
+            var config = TestHost.NewConfiguration(doc);
+            config.Services.Add(new FabricationService { Name = "Hvac: Supply", ServiceId = 1 });
+            config.Services.Add(new FabricationService { Name = "Plumbing:Supply", ServiceId = 2 });
+
+            var filters = ApplyGraphicSpecs.CreateVmRuleFilters(new List<VMRDBService> { TestHost.BareService(1), TestHost.BareService(2) }, new List<WELVANORGraphicSpec>());
+
+            Assert.Equal(2, filters.Count);
+            Assert.Equal("VM SUPPLY", Assert.Single(doc.Elements.OfType<ParameterFilterElement>()).Name);
+        }
+
+        [Fact]
         public void ColorizeGivesEachGroupItsOwnColourAndQcRed()
         {
             var doc = NewModel();
@@ -465,6 +479,29 @@ namespace WELVANOR.Tests
             var placed = doc.Elements.OfType<ScheduleSheetInstance>().Single();
             Assert.Equal(0.5, ((LocationPoint)placed.Location).Point.X, 6);
             Assert.Equal(1.0, ((LocationPoint)placed.Location).Point.Y, 6);
+        }
+
+        // A scope box's edges, as Revit gives its geometry.
+        private class ScopeBox : Element
+        {
+            public readonly GeometryElement Edges = new GeometryElement();
+            public override GeometryElement get_Geometry(Options options) => Edges;
+        }
+
+        [Fact]
+        public void TopSectionOfARaisedTurnedScopeBoxLooksDownFromItsTop()
+        {
+            var box = new ScopeBox();
+            var turn = Transform.CreateRotation(XYZ.BasisZ, Math.PI / 6);
+            var corners = new[] { new XYZ(0, 0, 0), new XYZ(4, 0, 0), new XYZ(4, 2, 0), new XYZ(0, 2, 0) }.Select(turn.OfPoint).ToList();
+            foreach (double z in new[] { 10.0, 14.0 })
+                for (int i = 0; i < 4; i++)
+                    box.Edges.Objects.Add(Line.CreateBound(corners[i] + new XYZ(0, 0, z), corners[(i + 1) % 4] + new XYZ(0, 0, z)));
+
+            var section = ViewMethods.GetSectionBoxFromScopeBox(box, "TOP");
+
+            Assert.Equal(14, section.Transform.Origin.Z, 6);
+            Assert.True(section.Transform.BasisZ.IsAlmostEqualTo(-XYZ.BasisZ));
         }
 
         [Fact]
