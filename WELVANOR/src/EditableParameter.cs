@@ -84,7 +84,7 @@ namespace WELVANOR {
             ViewSheet Sheet = new FilteredElementCollector(VMREVIT.Document).WhereElementIsNotElementType().OfClass(typeof(Autodesk.Revit.DB.ViewSheet)).Cast<ViewSheet>().Where(x=>x.IsTemplate == false).FirstOrDefault();
             if(Sheet == null) { Sheet = ViewSheet.Create(VMREVIT.Document,ElementId.InvalidElementId); }
 
-            IList<Autodesk.Revit.DB.Parameter> ParametersAvailable = (Sheet as Element).GetOrderedParameters();
+            IList<Autodesk.Revit.DB.Parameter> ParametersAvailable = Sheet.GetOrderedParameters();
             foreach (Autodesk.Revit.DB.Parameter P in ParametersAvailable) {
                 if (P.IsReadOnly == false && P.IsShared == true && P.StorageType == StorageType.String) {
                     Parameters.Add(new EditableParameter(P.Definition.Name, P.GUID));
@@ -106,7 +106,7 @@ namespace WELVANOR {
                 V3 = View3D.CreateIsometric(VMREVIT.Document,ThreeDFamilyType.Id);
             }
 
-            IList<Autodesk.Revit.DB.Parameter> ParametersAvailable = (V3 as Element).GetOrderedParameters();
+            IList<Autodesk.Revit.DB.Parameter> ParametersAvailable = V3.GetOrderedParameters();
             foreach (Autodesk.Revit.DB.Parameter P in ParametersAvailable) {
                 if (P.IsReadOnly == false && P.IsShared == true && P.StorageType == StorageType.String) {
                     Parameters.Add(new EditableParameter(P.Definition.Name, P.GUID));
@@ -125,7 +125,7 @@ namespace WELVANOR {
             ViewSchedule VS = new FilteredElementCollector(VMREVIT.Document).WhereElementIsNotElementType().OfClass(typeof(Autodesk.Revit.DB.ViewSchedule)).Cast<ViewSchedule>().Where(x=>x.IsTemplate == false).FirstOrDefault();
             if(VS == null) { VS = ViewSchedule.CreateSchedule(VMREVIT.Document,ElementId.InvalidElementId); }
 
-            IList<Autodesk.Revit.DB.Parameter> ParametersAvailable = (VS as Element).GetOrderedParameters();
+            IList<Autodesk.Revit.DB.Parameter> ParametersAvailable = VS.GetOrderedParameters();
             foreach (Autodesk.Revit.DB.Parameter P in ParametersAvailable) {
                 if (P.IsReadOnly == false && P.IsShared == true && P.StorageType == StorageType.String) {
                     Parameters.Add(new EditableParameter(P.Definition.Name, P.GUID));

@@ -109,7 +109,7 @@ namespace WELVANOR
                 {
                 foreach (ElementId ElementID in SelectedElements) 
                     {
-                    Element Element = VMREVIT.Document.GetElement(ElementID) as Element;
+                    Element Element = VMREVIT.Document.GetElement(ElementID);
 
                     // The same rule as ElementFilter is applied here: null, invalid and
                     // AssemblyInstance elements are dropped. Preselected and picked elements
@@ -144,7 +144,7 @@ namespace WELVANOR
 
             foreach (Reference Reference in References) 
                 {
-                Element Element = VMREVIT.Document.GetElement(Reference.ElementId) as Element;
+                Element Element = VMREVIT.Document.GetElement(Reference.ElementId);
 
                 // The check is repeated after the filter because a picked element may have become
                 // invalid.
@@ -255,7 +255,7 @@ namespace WELVANOR
                 {
                 foreach (ElementId ElementID in SelectedElements) 
                     {
-                    Element Element = VMREVIT.Document.GetElement(ElementID) as Element;
+                    Element Element = VMREVIT.Document.GetElement(ElementID);
 
                     if (Element != null && Element.IsValidObject)
                         Elements.Add(Element);
@@ -284,7 +284,7 @@ namespace WELVANOR
 
                 foreach (Reference Reference in References) 
                     {
-                    Element Element = VMREVIT.Document.GetElement(Reference.ElementId) as Element;
+                    Element Element = VMREVIT.Document.GetElement(Reference.ElementId);
 
                     if (Element != null && Element.IsValidObject)
                         Elements.Add(Element);
@@ -337,7 +337,7 @@ namespace WELVANOR
                 {
                 foreach (ElementId ElementID in SelectedElements) 
                     {
-                    Element Element = VMREVIT.Document.GetElement(ElementID) as Element;
+                    Element Element = VMREVIT.Document.GetElement(ElementID);
 
                     // Only preselected elements in exactly this category are kept. If none match,
                     // the user is prompted.
@@ -367,7 +367,7 @@ namespace WELVANOR
 
             foreach (Reference Reference in References) 
                 {
-                Element Element = VMREVIT.Document.GetElement(Reference.ElementId) as Element;
+                Element Element = VMREVIT.Document.GetElement(Reference.ElementId);
 
                 // Elements reaching here have passed CategoryFilter, which already checked for a
                 // non-null category.
@@ -403,7 +403,7 @@ namespace WELVANOR
 
                 foreach (ElementId ElementID in SelectedElements) 
                     {
-                    Element Element = VMREVIT.Document.GetElement(ElementID) as Element;
+                    Element Element = VMREVIT.Document.GetElement(ElementID);
 
                     if (Element != null && Element.IsValidObject && Cats.Contains(Element.Category))
                         Elements.Add(Element);

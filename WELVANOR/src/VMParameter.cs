@@ -60,7 +60,7 @@ namespace WELVANOR
             ExternalDefinition extDef = defGroup.Definitions.Create(defOptions) as ExternalDefinition;
 
             // Insert Revit Parameter
-            VMREVIT.Document.ParameterBindings.Insert(extDef as Definition, instanceBinding as Binding, new ForgeTypeId(string.Empty));
+            VMREVIT.Document.ParameterBindings.Insert(extDef, instanceBinding, new ForgeTypeId(string.Empty));
             // Regenerate runs before the temporary file is deleted and the original path restored.
             VMREVIT.Document.Regenerate();
 
