@@ -197,7 +197,7 @@ namespace WELVANOR
             }
             // When a view template controls the view, overrides must be set on the template. The
             // filter check below then uses the list read from the template.
-            if (View.ViewTemplateId.Value != -1)
+            if (View.ViewTemplateId != ElementId.InvalidElementId)
             {
                 View = VMREVIT.Document.GetElement(View.ViewTemplateId) as View;
                 filterIds = View.GetFilters();
@@ -280,7 +280,7 @@ namespace WELVANOR
             {
                 return;
             }
-            if (View.ViewTemplateId.Value != -1)
+            if (View.ViewTemplateId != ElementId.InvalidElementId)
             {
                 View = VMREVIT.Document.GetElement(View.ViewTemplateId) as View;
                 filterIds = View.GetFilters();

@@ -295,7 +295,7 @@ namespace WELVANOR
             // Key schedules, material takeoffs and templates with no category (id -1) are
             // excluded.
             var Schedule = new FilteredElementCollector(VMREVIT.Document).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>()
-                .Where(x => x.IsTemplate == true && x.Definition.CategoryId.Value != -1 && x.Definition.IsMaterialTakeoff == false && x.Definition.IsKeySchedule == false)
+                .Where(x => x.IsTemplate == true && x.Definition.CategoryId != ElementId.InvalidElementId && x.Definition.IsMaterialTakeoff == false && x.Definition.IsKeySchedule == false)
                 .FirstOrDefault(x => x.Name.ToUpper() == TemplateName.ToUpper());
             return Schedule;
         }

@@ -65,7 +65,7 @@ namespace WELVANOR
 				{
 					// An id value of -1 means the element is in no assembly, and an element can
 					// belong to only one assembly.
-					if (NewElement.AssemblyInstanceId.Value != -1)
+					if (NewElement.AssemblyInstanceId != ElementId.InvalidElementId)
 					{
 						AssemblyInstance Assembly =
 							VMREVIT.Document.GetElement(NewElement.AssemblyInstanceId) as AssemblyInstance;
@@ -286,7 +286,7 @@ namespace WELVANOR
 			// Remove elements that are in assemblies, or already have assigned piecemarks
 			if (PackageType.IsAssembly)
 			{
-				Elements = Elements.Where(x => x.AssemblyInstanceId.Value == -1).ToList();
+				Elements = Elements.Where(x => x.AssemblyInstanceId == ElementId.InvalidElementId).ToList();
 			}
 			else
 			{

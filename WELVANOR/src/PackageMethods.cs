@@ -199,7 +199,7 @@ namespace WELVANOR
                 {
                     // An AssemblyInstanceId value of -1 is the invalid id, meaning the element is
                     // in no assembly.
-                    if (Element.AssemblyInstanceId.Value != -1)
+                    if (Element.AssemblyInstanceId != ElementId.InvalidElementId)
                     {
                         AssemblyInstance ExistingAssembly = VMREVIT.Document.GetElement(Element.AssemblyInstanceId) as AssemblyInstance;
 
@@ -385,7 +385,7 @@ namespace WELVANOR
             PathFinder.Path Path = PathFinder.ShortestPath();
             // A path is accepted only if none of its parts is already in an assembly. Otherwise
             // the "no path" message is shown.
-            if (Path != null && Path.ConnectedParts.Any(x => x.Element.AssemblyInstanceId.Value != -1) == false)
+            if (Path != null && Path.ConnectedParts.Any(x => x.Element.AssemblyInstanceId != ElementId.InvalidElementId) == false)
             {
                 // The owner of each part's connector manager is the element put into the package.
                 List<Element> Elements = Path.ConnectedParts.Select(o => o.ConnectorManager.Owner).ToList();

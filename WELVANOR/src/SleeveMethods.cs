@@ -344,7 +344,7 @@ namespace WELVANOR
                     Reference R2 = Intersection2.GetReference();
                     // Hits in linked models are matched by linked element id; host hits are
                     // matched by element id.
-                    if (R1.LinkedElementId.Value != -1)
+                    if (R1.LinkedElementId != ElementId.InvalidElementId)
                     {
                         // Linked Element.
                         if (R1.LinkedElementId == R2.LinkedElementId)
@@ -390,7 +390,7 @@ namespace WELVANOR
             foreach (ReferenceWithContext RC in ReferencesWithContext)
             {
                 Reference R = RC.GetReference();
-                if (R.LinkedElementId.Value != -1)
+                if (R.LinkedElementId != ElementId.InvalidElementId)
                 {
                     if (!NoDuplicates.Any(x => R.GlobalPoint.IsAlmostEqualTo(x.GetReference().GlobalPoint) && R.LinkedElementId == x.GetReference().LinkedElementId))
                     {
@@ -420,7 +420,7 @@ namespace WELVANOR
             {
                 Reference R = RC.GetReference();
                 List<ReferenceWithContext> CleaningList = new List<ReferenceWithContext>();
-                if (R.LinkedElementId.Value != -1)
+                if (R.LinkedElementId != ElementId.InvalidElementId)
                 {
                     CleaningList = ReferencesWithContext.Where(x => x.GetReference().LinkedElementId == R.LinkedElementId).ToList();
                 }

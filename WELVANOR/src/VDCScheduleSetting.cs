@@ -23,7 +23,7 @@ namespace WELVANOR {
         /// </summary>
         public ViewSchedule GetScheduleTemplate() {
             if (Template == "NONE") { return null; }
-            List<ViewSchedule> Scheds = new FilteredElementCollector(VMREVIT.Document).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>().Where(x => x.IsTemplate && x.Definition.CategoryId.Value != -1 && x.Definition.IsMaterialTakeoff == false && x.Definition.IsKeySchedule == false).ToList();
+            List<ViewSchedule> Scheds = new FilteredElementCollector(VMREVIT.Document).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>().Where(x => x.IsTemplate && x.Definition.CategoryId != ElementId.InvalidElementId && x.Definition.IsMaterialTakeoff == false && x.Definition.IsKeySchedule == false).ToList();
             return Scheds.FirstOrDefault(x => x.Name.ToUpper() == Template.ToUpper());
         }
 
