@@ -21,20 +21,25 @@ namespace WELVANOR
                 // Throws if no document is open or the configuration no longer holds a service
                 // with this ID.
                 FabricationService FabService = VMREVIT.Document.FabConfig().GetService(ID);
-                string Name = FabService.Name.ToUpper();
-
-                // A name like "GROUP: SUPPLY" splits at its last colon. Name is the text after that
-                // colon, skipping one space if the colon is followed by one.
-                if (Name.Contains(":"))
-                {
-                    int Index = Name.LastIndexOf(":");
-                    // Example: "HVAC: SUPPLY" has its colon at index 4, so Substring(6) gives
-                    // "SUPPLY". "HVAC:SUPPLY" gives "SUPPLY", and a name ending in ":" gives "".
-                    int Start = (Index + 1 < Name.Length && Name[Index + 1] == ' ') ? Index + 2 : Index + 1;
-                    return Name.Substring(Start);
-                }
-                return Name;
+                return GetServiceName(FabService.Name.ToUpper());
             }
+        }
+
+        /// <summary>
+        /// A name like "GROUP: SUPPLY" splits at its last colon. The service name is the text after
+        /// that colon, skipping one space if the colon is followed by one.
+        /// </summary>
+        public static string GetServiceName(string Name)
+        {
+            if (Name.Contains(":"))
+            {
+                int Index = Name.LastIndexOf(":");
+                // Example: "HVAC: SUPPLY" has its colon at index 4, so Substring(6) gives
+                // "SUPPLY". "HVAC:SUPPLY" gives "SUPPLY", and a name ending in ":" gives "".
+                int Start = (Index + 1 < Name.Length && Name[Index + 1] == ' ') ? Index + 2 : Index + 1;
+                return Name.Substring(Start);
+            }
+            return Name;
         }
 
         public string Group

@@ -16,19 +16,7 @@ namespace WELVANOR
         {
             get
             {
-                string CurrentName = FabService.Name.ToUpper();
-                if (CurrentName.Contains(":"))
-                {
-                    int indexFirst = CurrentName.LastIndexOf(":");
-                    // Skips the colon and one following space, so "GROUP: NAME" and "GROUP:NAME"
-                    // give "NAME".
-                    int Start = (indexFirst + 1 < CurrentName.Length && CurrentName[indexFirst + 1] == ' ') ? indexFirst + 2 : indexFirst + 1;
-                    return CurrentName.Substring(Start);
-                }
-                else
-                {
-                    return CurrentName;
-                }
+                return VMRDBService.GetServiceName(FabService.Name.ToUpper());
             }
         }
 
