@@ -61,7 +61,7 @@ namespace WELVANOR
             if (Run != null)
             {
                 var Parts = GetParts();
-                if (!Parts.Any(x => Run.Parts.Any(y => y == x)))
+                if (!Parts.Any(x => Run.Parts.Any(y => y.Equals(x))))
                 {
                     return true;
                 }

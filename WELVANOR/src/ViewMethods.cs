@@ -521,9 +521,9 @@ namespace WELVANOR
         #region Parameter Sheet Creation 
 
         /// <summary>
-        /// Makes one sheet for each package. Each view is filtered to that package's number, and
-        /// each schedule is tagged with the package's elements. As with the assembly batch, one
-        /// exception aborts all sheets.
+        /// Makes one sheet for each package. Each view is filtered to that package's number (unless
+        /// it keeps a template that controls filters), and each schedule is tagged with the
+        /// package's elements. As with the assembly batch, one exception aborts all sheets.
         /// </summary>
         public static void CreateParameterSheets(List<Package> Packages, VDCSheetSettings Settings, PackageType PkgType, Level Level )
         {
@@ -1059,6 +1059,14 @@ namespace WELVANOR
         /// </summary>
         public static void ApplyParameterViewFilter(View View, PackageType PkgType, string ParameterValue)
         {
+            // A view that keeps a template which controls filters takes no filter of its own, so
+            // it is left as its template shows it.
+            View ViewTemplate = VMREVIT.Document.GetElement(View.ViewTemplateId) as View;
+            if (ViewTemplate != null && !ViewTemplate.GetNonControlledTemplateParameterIds().Contains(new ElementId(BuiltInParameter.VIS_GRAPHICS_FILTERS)))
+            {
+                return;
+            }
+
             List<ParameterFilterElement> ParameterFilters = new FilteredElementCollector(VMREVIT.Document)
                           .OfClass(typeof(ParameterFilterElement))
                           .Cast<ParameterFilterElement>()

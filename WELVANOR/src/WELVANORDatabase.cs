@@ -33,7 +33,18 @@ namespace WELVANOR
                 //Load the Type object being returned
                 toReturnObjType = Type.GetType(corlibAssemblyQualifiedTypeName);
 
+                //Only the database's own types, and lists of them, are read from a file; any other
+                //type stops the read before it is built.
+                if (!IsDatabaseType(toReturnObjType)) throw new SerializationException($"{TypeName} IS NOT A VM DATABASE TYPE");
+
                 return toReturnObjType;
+            }
+            private static bool IsDatabaseType(Type Type)
+            {
+                if (Type == null) return false;
+                if (Type.IsArray) return IsDatabaseType(Type.GetElementType());
+                if (Type.IsGenericType) return Type.GetGenericTypeDefinition() == typeof(List<>) && IsDatabaseType(Type.GetGenericArguments()[0]);
+                return Type.IsPrimitive || Type == typeof(string) || Type.Assembly == typeof(WELVANORDatabase).Assembly;
             }
         }
         #endregion

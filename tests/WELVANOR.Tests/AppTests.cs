@@ -283,8 +283,26 @@ namespace WELVANOR.Tests
 
                 File.WriteAllText(path, "NOT A DATABASE");
                 Assert.Null(WELVANORDatabase.Deserialize(path, false));
+
+                // A file holding a type that no database holds is refused before that type is built.
+                using (var stream = File.Create(path))
+                {
+#pragma warning disable SYSLIB0011
+                    new BinaryFormatter().Serialize(stream, new NotADatabase());
+#pragma warning restore SYSLIB0011
+                }
+                Assert.Null(WELVANORDatabase.Deserialize(path, false));
+                Assert.False(NotADatabase.Built);
             }
             finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
+        }
+
+        [Serializable]
+        private class NotADatabase
+        {
+            public static bool Built;
+            [System.Runtime.Serialization.OnDeserialized]
+            private void OnDeserialized(System.Runtime.Serialization.StreamingContext sc) => Built = true;
         }
 
         [Fact]

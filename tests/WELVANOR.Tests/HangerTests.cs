@@ -110,6 +110,26 @@ namespace WELVANOR.Tests
         }
 
         [Fact]
+        public void ABranchRoundAClosedLoopHoldsEachRunOnce()
+        {
+            var (doc, _, _) = Setup();
+            // Four elbows, one at each corner of a square, joined at the middle of each side.
+            XYZ[] corners = { XYZ.Zero, new XYZ(4, 0, 0), new XYZ(4, 4, 0), new XYZ(0, 4, 0) };
+            var elbows = corners.Select(_ => doc.AddElement(new FabricationPart { ServiceId = 1 })).ToList();
+            for (int k = 0; k < 4; k++)
+            {
+                XYZ a = corners[k], b = corners[(k + 1) % 4], d = (b - a).Normalize();
+                End(elbows[k], 1, (a + b) / 2, d).ConnectTo(End(elbows[(k + 1) % 4], 0, (a + b) / 2, d.Negate()));
+            }
+
+            // A walk that never met its first run again would not end: it gets ten seconds.
+            SystemBranch branch = null;
+            var run = new SystemRun(SystemPart.FromElement(elbows[0]), XYZ.BasisX);
+            Assert.True(Task.Run(() => branch = new SystemBranch(run)).Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(elbows.Select(e => e.Id), branch.Runs.Select(r => r.StartingPart.ElementId));
+        }
+
+        [Fact]
         public void ManualHangerPlacesItsHangerMidStraightOnTheStraight()
         {
             var (doc, db, _) = Setup();

@@ -481,6 +481,25 @@ namespace WELVANOR.Tests
             Assert.Equal(1.0, ((LocationPoint)placed.Location).Point.Y, 6);
         }
 
+        [Fact]
+        public void PackageViewsAreFilteredToTheirPackageUnlessTheirTemplateControlsFilters()
+        {
+            var doc = NewModel();
+            var template = doc.AddElement(new ViewPlan { IsTemplate = true });
+            var keptTemplate = doc.AddElement(new ViewPlan { ViewTemplateId = template.Id });
+            var noTemplate = doc.AddElement(new ViewPlan());
+
+            ViewMethods.ApplyParameterViewFilter(keptTemplate, PackageT, "P1");
+            ViewMethods.ApplyParameterViewFilter(noTemplate, PackageT, "P1");
+
+            Assert.Empty(keptTemplate.GetFilters());
+            Assert.Equal("VM P1", doc.GetElement(noTemplate.GetFilters().Single()).Name);
+            // A template that leaves filters to its views lets the view take the package filter.
+            template.SetNonControlledTemplateParameterIds(new List<ElementId> { new ElementId(BuiltInParameter.VIS_GRAPHICS_FILTERS) });
+            ViewMethods.ApplyParameterViewFilter(keptTemplate, PackageT, "P1");
+            Assert.Equal(noTemplate.GetFilters(), keptTemplate.GetFilters());
+        }
+
         // A scope box's edges, as Revit gives its geometry.
         private class ScopeBox : Element
         {

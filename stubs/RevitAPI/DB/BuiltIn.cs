@@ -24,7 +24,8 @@ namespace Autodesk.Revit.DB
         SHEET_DESIGNED_BY = -1000017,
         SHEET_DRAWN_BY = -1000018,
         VIEWER_VOLUME_OF_INTEREST_CROP = -1000019,
-        VIEW_DESCRIPTION = -1000020
+        VIEW_DESCRIPTION = -1000020,
+        VIS_GRAPHICS_FILTERS = -1000021
     }
 
     public enum BuiltInCategory

@@ -30,7 +30,16 @@ namespace Autodesk.Revit.DB
             if (this is ViewSchedule || this is ViewSheet) throw new InvalidOperationException("The view does not support filters.");
             return filters.ToList();
         }
-        public void AddFilter(ElementId filterElementId) { if (!filters.Contains(filterElementId)) filters.Add(filterElementId); }
+        // A template controls every setting but those set as not controlled, as a new one does.
+        private List<ElementId> nonControlledTemplateParameterIds = new List<ElementId>();
+        public ICollection<ElementId> GetNonControlledTemplateParameterIds() => nonControlledTemplateParameterIds.ToList();
+        public void SetNonControlledTemplateParameterIds(ICollection<ElementId> parameterIds) => nonControlledTemplateParameterIds = parameterIds.ToList();
+        public void AddFilter(ElementId filterElementId)
+        {
+            if (Document?.GetElement(ViewTemplateId) is View template && !template.nonControlledTemplateParameterIds.Contains(new ElementId(BuiltInParameter.VIS_GRAPHICS_FILTERS)))
+                throw new InvalidOperationException("The view's template controls its filters.");
+            if (!filters.Contains(filterElementId)) filters.Add(filterElementId);
+        }
         public void RemoveFilter(ElementId filterElementId) => filters.Remove(filterElementId);
         public void SetFilterVisibility(ElementId filterElementId, bool visibility) { }
         public void SetFilterOverrides(ElementId filterElementId, OverrideGraphicSettings overrides) { }
