@@ -109,15 +109,15 @@ namespace WELVANOR
         }
 
         /// <summary>
-        /// Re-walks from StartingRun through the connections with no part check, so it can differ
-        /// from Runs.
+        /// Re-walks from StartingRun through the connections until a run comes round again, with no
+        /// part check, so it can differ from Runs.
         /// </summary>
         public List<SystemRun> GetSequence()
         {
             var Sequence = new List<SystemRun>();
 
             var Run = StartingRun;
-            while(Run != null)
+            while(Run != null && !Sequence.Contains(Run))
             {
                 Sequence.Add(Run);
                 Run = Run.RunConnectedToEnd();

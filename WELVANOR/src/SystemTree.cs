@@ -14,9 +14,9 @@ namespace WELVANOR
         {
             // ADD BRANCHES TOWARD END
             SystemBranch branch = SeedBranch;
-            // Ends when BranchConnectedToEnd returns null; a chain that links back on itself would
-            // never end here.
-            while (branch != null)
+            // Ends when BranchConnectedToEnd returns null or a branch already held, as a chain that
+            // links back on itself gives.
+            while (branch != null && !Branches.Contains(branch))
             {
                 Branches.Add(branch);
                 // Only one level of branching branches is added, not their own sub-branches.
@@ -30,7 +30,7 @@ namespace WELVANOR
 
             // ADD BRANCHES TOWARD START
             branch = SeedBranch.BranchConnectedToStart();
-            while (branch != null)
+            while (branch != null && !Branches.Contains(branch))
             {
                 Branches.Add(branch);
                 foreach (SystemBranch subbranch in branch.BranchingBranches)

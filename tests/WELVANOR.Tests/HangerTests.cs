@@ -124,9 +124,13 @@ namespace WELVANOR.Tests
 
             // A walk that never met its first run again would not end: it gets ten seconds.
             SystemBranch branch = null;
+            SystemTree tree = null;
+            List<SystemRun> sequence = null;
             var run = new SystemRun(SystemPart.FromElement(elbows[0]), XYZ.BasisX);
-            Assert.True(Task.Run(() => branch = new SystemBranch(run)).Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(Task.Run(() => { branch = new SystemBranch(run); sequence = branch.GetSequence(); tree = new SystemTree(branch); }).Wait(TimeSpan.FromSeconds(10)));
             Assert.Equal(elbows.Select(e => e.Id), branch.Runs.Select(r => r.StartingPart.ElementId));
+            Assert.Equal(4, sequence.Count);
+            Assert.Same(branch, Assert.Single(tree.Branches));
         }
 
         [Fact]
